@@ -1,0 +1,6 @@
+namespace Fensavex.Framework.Core.Leaderboards
+{
+    public partial class LederboardYearExpireController : ILeaderboardExpireController
+    {
+    }
+}

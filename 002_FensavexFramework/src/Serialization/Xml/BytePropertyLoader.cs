@@ -1,0 +1,38 @@
+using System;
+using System.Xml;
+
+namespace Fensavex.Framework.Serialization.Xml
+{
+    public class BytePropertyLoader : INodeLoader, INodeParser
+    {
+        #region INodeLoader Members
+
+        /// <summary>
+        /// The element name must match a property on the parent; the parent is returned so loading
+        /// carries on with it.
+        /// </summary>
+        public object LoadNode(object parentObj, XmlNode node, NodeLoadingContext context)
+        {
+            // Text outside 0 to 255 throws OverflowException; text that is not a number throws
+            // FormatException.
+            byte value = Convert.ToByte(node.InnerText);
+            PropertyHelper.SetProperty(node.Name, value, parentObj);
+            return parentObj;
+        }
+
+        #endregion
+
+        #region INodeParser Members
+
+        /// <summary>
+        /// Gives the value boxed without setting any property.
+        /// </summary>
+        public object ParseNode(XmlNode node, NodeLoadingContext context)
+        {
+            return Convert.ToByte(node.InnerText);
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Xml;
+
+namespace Fensavex.Framework.Serialization.Xml
+{
+    public class ShortPropertyLoader : INodeLoader, INodeParser
+    {
+        #region INodeLoader Members
+
+        /// <summary>
+        /// The element name must match a property on the parent; the parent is returned so loading
+        /// carries on with it.
+        /// </summary>
+        public object LoadNode(object parentObj, XmlNode node, NodeLoadingContext context)
+        {
+            // Text outside -32768 to 32767 throws OverflowException; text that is not a number
+            // throws FormatException.
+            short value = Convert.ToInt16(node.InnerText);
+            PropertyHelper.SetProperty(node.Name, value, parentObj);
+            return parentObj;
+        }
+
+        #endregion
+
+        #region INodeParser Members
+
+        /// <summary>
+        /// Gives the value boxed without setting any property.
+        /// </summary>
+        public object ParseNode(XmlNode node, NodeLoadingContext context)
+        {
+            return Convert.ToInt16(node.InnerText);
+        }
+
+        #endregion
+    }
+}
