@@ -19,7 +19,9 @@ namespace Fensavex.Framework.Animation
         /// <summary>
         /// Reports FrameTriggered; if it is the last frame, Finished follows in the same update.
         /// </summary>
-        Trigger             /// <summary>Keyframe used as notification with domain logic</summary>
+        Trigger,            /// <summary>Keyframe used as notification with domain logic</summary>
+        Normal = Regular,   /// <summary>Name of Regular used by the UI</summary>
+        Hold = Stop,        /// <summary>Name of Stop used by the UI: playback holds on this frame</summary>
     }
 
     /// <summary>
@@ -30,5 +32,8 @@ namespace Fensavex.Framework.Animation
         None,                           /// <summary>Unused state</summary>
         Finished,                       /// <summary>Animation reached end frame or gone "stop"</summary>
         FrameTriggered,                 /// <summary>Keyframe with trigger</summary>
+        AnimDone = Finished,            /// <summary>Name of Finished used by the UI</summary>
+        FinishedSuccessfuly = Finished, /// <summary>Name of Finished used by the UI</summary>
+        AnimEvent = FrameTriggered,     /// <summary>Name of FrameTriggered used by the UI</summary>
     }
 }

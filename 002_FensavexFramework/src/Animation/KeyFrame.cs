@@ -1,6 +1,5 @@
 using System;
 using Fensavex.Framework.Core;
-using Fensavex.Framework.Game.UI;
 
 namespace Fensavex.Framework.Animation
 {

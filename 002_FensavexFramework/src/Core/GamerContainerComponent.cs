@@ -192,6 +192,7 @@ namespace Fensavex.Framework.Core
             _remoteGamers = new Dictionary<string, GamerData>();
 
             _eventService = null;
+            Disposed += new EventHandler<EventArgs>(OnDisposed);
         }
 
         public override void Initialize()

@@ -10,7 +10,7 @@ namespace Fensavex.Framework.Core
     [EventID]
     public class GuideEvent
     {
-        public static readonly EventID StateChanged;
-        public static readonly EventID TrialStateChanged;
+        public static EventID StateChanged;
+        public static EventID TrialStateChanged;
     }
 }

@@ -29,7 +29,7 @@ namespace Fensavex.Framework.GameLogic
             _fileService = null;
             _syncObj = new object();
             // Unsubscribing is tied to disposal so handlers stop after the component is gone.
-            Disposed += new EventHandler(OnDisposed);
+            Disposed += new EventHandler<EventArgs>(OnDisposed);
         }
 
         public override void Initialize()

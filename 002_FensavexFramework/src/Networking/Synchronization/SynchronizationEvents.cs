@@ -9,14 +9,14 @@ namespace Fensavex.Framework.Networking.Synchronization
   [EventID]
   public class SynchronizationEvents
   {
-    public static readonly EventID SynchronizationStarted;
-    public static readonly EventID SynchronizationReady;
-    public static readonly EventID SyncDataApplied;
-    public static readonly EventID UIGameStateChangeReflected;
-    public static readonly EventID NetworkSyncRequest;
-    public static readonly EventID NetworkNewHostReady;
-    public static readonly EventID NetworkSyncDataRequest;
-    public static readonly EventID NetworkSyncDataResponse;
-    public static readonly EventID NetworkSyncSignoffRequest;
+    public static EventID SynchronizationStarted;
+    public static EventID SynchronizationReady;
+    public static EventID SyncDataApplied;
+    public static EventID UIGameStateChangeReflected;
+    public static EventID NetworkSyncRequest;
+    public static EventID NetworkNewHostReady;
+    public static EventID NetworkSyncDataRequest;
+    public static EventID NetworkSyncDataResponse;
+    public static EventID NetworkSyncSignoffRequest;
   }
 }

@@ -1,6 +1,6 @@
 using System;
 
-using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
 
 
 namespace Fensavex.Framework.Serialization.Xml {

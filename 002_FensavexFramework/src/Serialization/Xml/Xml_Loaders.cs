@@ -1,7 +1,7 @@
 using System;
 using GarageGames.Torque.Core;
 using System.Collections;
-using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
 using System.Xml;
 using System.Globalization;
 
