@@ -23,7 +23,7 @@ namespace Fensavex.Framework.Core
 
         public Stream ReadFile(string path)
         {
-            return File.OpenRead(path);
+            return File.OpenRead(PlatformPath(path));
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace Fensavex.Framework.Core
         /// </summary>
         public Stream WriteFile(string path)
         {
-            return File.Open(path, FileMode.Create, FileAccess.Write);
+            return File.Open(PlatformPath(path), FileMode.Create, FileAccess.Write);
         }
 
         public byte[] ReadAsBytes(string path)
@@ -74,7 +74,7 @@ namespace Fensavex.Framework.Core
 
         public bool Exists(string path)
         {
-            return File.Exists(path);
+            return File.Exists(PlatformPath(path));
         }
 
         /// <summary>
@@ -82,8 +82,16 @@ namespace Fensavex.Framework.Core
         /// </summary>
         public long GetFileSize(string path)
         {
-            FileInfo info = new FileInfo(path);
+            FileInfo info = new FileInfo(PlatformPath(path));
             return info.Length;
+        }
+
+        /// <summary>
+        /// Paths are written with '\'; this turns them into the platform's separator.
+        /// </summary>
+        public static string PlatformPath(string path)
+        {
+            return path.Replace('\\', Path.DirectorySeparatorChar);
         }
     }
 }

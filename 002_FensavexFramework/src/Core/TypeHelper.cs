@@ -88,7 +88,7 @@ namespace Fensavex.Framework.Core
         private static void PopulateAssemblyList()
         {
             List<string> assembly_name_list = new List<string>(16);
-            using(StreamReader sr = new StreamReader(_AssemblyListPath))
+            using(StreamReader sr = new StreamReader(FileServiceComponent.PlatformPath(_AssemblyListPath)))
             {
                 string name = null;
 

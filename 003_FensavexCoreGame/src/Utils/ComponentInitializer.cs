@@ -3,6 +3,7 @@ using Fensavex.Framework.Sound;
 using Fensavex.Framework.UI.SceneManagement;
 using Microsoft.Xna.Framework;
 using Fensavex.Framework.Serialization;
+using Fensavex.Framework.Serialization.Xml;
 using Fensavex.Game.Poker.GameLogic.Rules;
 using GarageGames.Torque.Avatars;
 using Fensavex.Framework.Achievements;
@@ -62,6 +63,9 @@ namespace Fensavex.CoreGame.Utils
                 (ILocalizationService)serviceContainer.GetService(typeof(ILocalizationService));
             IAvatarsInitializer avatarsInitializer =
                 (IAvatarsInitializer)serviceContainer.GetService(typeof(IAvatarsInitializer));
+
+            // The XML type mappings come first: the loaders below and the scene loader use them.
+            XmlTypeSystemInitializer.Initialize(_xmlTypesDescription);
 
             // Rules load with no existence check or null check on the file service, so a missing
             // registry file or file service is not skipped here.

@@ -15,6 +15,7 @@ namespace Fensavex.Framework.UI.SceneManagement
         Singleplayer = 3,
         Multiplayer = 4,
         HelpAndOptions = 5,
-        InGame = 6
+        InGame = 6,
+        CommunityZone = 7
     }
 }
