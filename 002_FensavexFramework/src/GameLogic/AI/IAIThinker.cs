@@ -1,0 +1,9 @@
+namespace Fensavex.Framework.GameLogic.AI
+{
+	/// <summary>
+	/// Decision maker of a computer-controlled player.
+	/// </summary>
+	public interface IAIThinker
+	{
+	}
+}
