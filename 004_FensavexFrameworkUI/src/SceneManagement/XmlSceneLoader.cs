@@ -17,10 +17,7 @@ using Fensavex.Framework.Serialization;
 using Fensavex.Framework.Serialization.Xml;
 using Fensavex.Framework.UI.Base;
 using Fensavex.Framework.UI.Elements;
-using Fensavex.Framework.UI.MultiLanguage;
-using Fensavex.Framework.UI.Resource;
 using System.Xml;
-using Fensavex.Framework.Serialization.Common;
 
 namespace Fensavex.Framework.UI.SceneManagement
 {

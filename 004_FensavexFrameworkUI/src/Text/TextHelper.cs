@@ -4,8 +4,6 @@ using Fensavex.Framework.Core;
 using Fensavex.Framework.UI.Elements;
 using GarageGames.Torque.SceneGraph;
 using Fensavex.Framework.UI.Base;
-using Fensavex.Framework.UI.Animation;
-using Fensavex.Framework.UI.Gamepads;
 
 namespace Fensavex.Framework.UI.Text
 {
