@@ -176,7 +176,7 @@ namespace Fensavex.Framework.UI.Text
 				string fontResourceName = string.Format("{0}{1}-Sprite", _fontName, _fontSize);
 
 				var contentHolderService = (IUIContentHolderService)GameServiceHelper.GetService(typeof(IUIContentHolderService));
-				_font = contentHolderService.GetFont(fontResourceName);
+				_font = (Resource<SpriteFont>)contentHolderService.GetFont(fontResourceName);
 			}
 
 			// regenerate sizing pass

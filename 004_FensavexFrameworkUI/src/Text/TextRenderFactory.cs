@@ -11,7 +11,7 @@ namespace Fensavex.Framework.UI.Text
         public static ITextRender GetTextRender(TextRenderType renderType, TextStyle style, 
             object initParams)
         {
-            if (renderType == TextRenderType.SpriteTextRender)
+            if (renderType == TextRenderType.Sprite)
             {
                 return new SpriteTextRender();
             }
