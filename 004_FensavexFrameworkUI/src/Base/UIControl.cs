@@ -477,12 +477,12 @@ namespace Fensavex.Framework.UI.Base
         /// </summary>
         protected override void OnRegisterDelegates()
         {
-            RegisterDelegate("OnTriggerHandler", OnTriggerHandler);
-            RegisterDelegate("OnChangeFocusUpHandler", OnChangeFocusUpHandler);
-            RegisterDelegate("OnChangeFocusDownHandler", OnChangeFocusDownHandler);
-            RegisterDelegate("OnChangeFocusLeftHandler", OnChangeFocusLeftHandler);
-            RegisterDelegate("OnChangeFocusRightHandler", OnChangeFocusRightHandler);
-            RegisterDelegate("OnUpdateFocus", OnUpdateFocus);
+            RegisterDelegate("OnTriggerHandler", new EventHandlerDelegate(OnTriggerHandler));
+            RegisterDelegate("OnChangeFocusUpHandler", new EventHandlerDelegate(OnChangeFocusUpHandler));
+            RegisterDelegate("OnChangeFocusDownHandler", new EventHandlerDelegate(OnChangeFocusDownHandler));
+            RegisterDelegate("OnChangeFocusLeftHandler", new EventHandlerDelegate(OnChangeFocusLeftHandler));
+            RegisterDelegate("OnChangeFocusRightHandler", new EventHandlerDelegate(OnChangeFocusRightHandler));
+            RegisterDelegate("OnUpdateFocus", new EventHandlerDelegate(OnUpdateFocus));
             base.OnRegisterDelegates();
         }
 
