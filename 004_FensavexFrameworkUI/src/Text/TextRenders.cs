@@ -51,6 +51,7 @@ namespace Fensavex.Framework.UI.Text
     public class SpriteTextRenderInstance : RenderInstance, ISelfRendered
     {
         #region Data Members
+        private static readonly RasterizerState _scissorTestState = new RasterizerState { ScissorTestEnable = true };
         private float _rotation;
         private Vector2 _scale;
         private Color _color;
@@ -77,16 +78,19 @@ namespace Fensavex.Framework.UI.Text
                 // The rectangle is clamped to the viewport first, because a scissor rectangle
                 // outside the viewport is not accepted by the device.
                 NormalizeBoundingRect(_spriteBatch.GraphicsDevice.Viewport.Width, _spriteBatch.GraphicsDevice.Viewport.Height);
-                // The device's scissor enable flag and rectangle are saved here and restored after
+                // The device's states and scissor rectangle are saved here and restored after
                 // End, so later drawing is not clipped by this text.
-                bool scissorStatus = _spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable;
-                Rectangle oldScissorRect = _spriteBatch.GraphicsDevice.ScissorRectangle;
+                GraphicsDevice device = _spriteBatch.GraphicsDevice;
+                RasterizerState oldRasterizerState = device.RasterizerState;
+                BlendState oldBlendState = device.BlendState;
+                DepthStencilState oldDepthStencilState = device.DepthStencilState;
+                SamplerState oldSamplerState = device.SamplerStates[0];
+                Rectangle oldScissorRect = device.ScissorRectangle;
 
-                _spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable = true;
-                _spriteBatch.GraphicsDevice.ScissorRectangle = BoundingRectangle;
+                device.ScissorRectangle = BoundingRectangle;
                 // Immediate sorting draws each string in call order, so each line's shadow is
                 // drawn before its text is laid over it.
-                _spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
+                _spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, _scissorTestState);
 
                 for (int i = 0; i < _lines.Length; ++i)
                 {
@@ -117,8 +121,11 @@ namespace Fensavex.Framework.UI.Text
                         _lines[i].Depth);
                 }
                 _spriteBatch.End();
-                _spriteBatch.GraphicsDevice.RenderState.ScissorTestEnable = scissorStatus;
-                _spriteBatch.GraphicsDevice.ScissorRectangle = oldScissorRect;
+                device.RasterizerState = oldRasterizerState;
+                device.BlendState = oldBlendState;
+                device.DepthStencilState = oldDepthStencilState;
+                device.SamplerStates[0] = oldSamplerState;
+                device.ScissorRectangle = oldScissorRect;
             }
         }
 
