@@ -40,7 +40,6 @@ namespace Fensavex.Framework.UI.Avatars
         private Vector2 _surfaceSize;
         private AvatarAnimationPreset _animationPreset;
         private RenderTarget2D _renderTarget;
-        private DepthStencilBuffer _depthStencilBuffer;
         private AvatarRenderer _avatarRender;
         private AvatarAnimation _avatarAnimation;
         private Vector3 _worldRotation;
@@ -189,8 +188,8 @@ namespace Fensavex.Framework.UI.Avatars
             }
             set
             {
-                // Any change, including to zero or negative sizes, queues a new render target and
-                // depth buffer of this size on the next update.
+                // Any change, including to zero or negative sizes, queues a new render target (with
+                // its depth format) of this size on the next update.
                 if (_surfaceSize != value)
                 {
                     _dirtyFlags |= AvatarDirtyFlag.ControlSize;
@@ -342,7 +341,7 @@ namespace Fensavex.Framework.UI.Avatars
             {
                 return null;
             }
-            return _renderTarget.GetTexture();
+            return _renderTarget;
         }
 
         /// <summary>
@@ -431,8 +430,8 @@ namespace Fensavex.Framework.UI.Avatars
         }
 
         /// <summary>
-        /// Reacts to the control size changing by acquiring a new render target and a matching
-        /// depth/stencil buffer.
+        /// Reacts to the control size changing by acquiring a new render target with its own
+        /// depth/stencil format.
         /// </summary>
         private void OnControlSizeChanged()
         {
@@ -443,9 +442,6 @@ namespace Fensavex.Framework.UI.Avatars
             {
                 _avatarController.ReleaseRenderTarget(_renderTarget);
             }
-            // The depth buffer must match the target size or the device rejects the pairing when
-            // rendering.
-            _depthStencilBuffer = _avatarController.GetDepthStencilBuffer(_surfaceSize);
             _renderTarget = _avatarController.AcquireRenderTarget(_surfaceSize);
         }
 
@@ -553,22 +549,20 @@ namespace Fensavex.Framework.UI.Avatars
             // Skips drawing until a size, a selector and a preset have all been applied at least
             // once.
             if (_visible &&
-                _depthStencilBuffer != null && 
                 _renderTarget != null &&
                 _avatarRender != null &&
                 _avatarAnimation != null &&
                 _boneTransforms.Count > 0)
             {
-                device.DepthStencilBuffer = _depthStencilBuffer;
-                device.SetRenderTarget(renderTargetNumber, _renderTarget);
+                device.SetRenderTarget(_renderTarget);
                 // Clears to transparent black so only the avatar shows when the texture is
                 // composited.
                 device.Clear(ClearOptions.Target | ClearOptions.DepthBuffer | ClearOptions.Stencil,
-                                new Color(Microsoft.Xna.Framework.Graphics.Color.Black, 0),
+                                new Color(Microsoft.Xna.Framework.Color.Black, 0),
                                 1, 0);
                 _avatarRender.Draw(_boneTransforms, _expression);
                 // Unbinds the target so its texture can be read back in GetRenderedAvatar.
-                device.SetRenderTarget(renderTargetNumber, null);
+                device.SetRenderTarget(null);
                 _textureReady = true;
             }
         }
