@@ -192,7 +192,6 @@ namespace Fensavex.Framework.Core
             _remoteGamers = new Dictionary<string, GamerData>();
 
             _eventService = null;
-            Disposed += new EventHandler<EventArgs>(OnDisposed);
         }
 
         public override void Initialize()
@@ -383,6 +382,18 @@ namespace Fensavex.Framework.Core
                 ProfileChangedEventArgs args = new ProfileChangedEventArgs(gamerData.Gamer);
                 _eventService.PostEvent(GamerEvent.GamerProfileReady, this, args);
             }
+        }
+
+        /// <summary>
+        /// Unsubscribing is tied to disposal so handlers stop after the component is gone.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                OnDisposed(this, EventArgs.Empty);
+            }
+            base.Dispose(disposing);
         }
 
         protected void OnDisposed(Object sender, EventArgs args)

@@ -28,8 +28,6 @@ namespace Fensavex.Framework.GameLogic
             _eventService = null;
             _fileService = null;
             _syncObj = new object();
-            // Unsubscribing is tied to disposal so handlers stop after the component is gone.
-            Disposed += new EventHandler<EventArgs>(OnDisposed);
         }
 
         public override void Initialize()
@@ -158,6 +156,18 @@ namespace Fensavex.Framework.GameLogic
                 SendResponse(GameHolderEvent.GameReleased, _game == null ? false : true);
                 _game = null;
             }
+        }
+
+        /// <summary>
+        /// Unsubscribing is tied to disposal so handlers stop after the component is gone.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                OnDisposed(this, EventArgs.Empty);
+            }
+            base.Dispose(disposing);
         }
 
         protected void OnDisposed(object sender, EventArgs args)
