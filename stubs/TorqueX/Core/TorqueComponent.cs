@@ -18,6 +18,14 @@ namespace GarageGames.Torque.Core
         public TorqueObject Owner { get; private set; }
 
         /// <summary>
+        /// The components of the Owner, this one among them; none while there is no owner.
+        /// </summary>
+        public IEnumerable<TorqueComponent> Components
+        {
+            get { return (Owner == null) ? new TorqueComponent[0] : (IEnumerable<TorqueComponent>)Owner.Components; }
+        }
+
+        /// <summary>
         /// Called when the owner is registered; Owner is already set.
         /// </summary>
         protected virtual bool _OnRegister(TorqueObject owner)
