@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using GarageGames.Torque.Avatars;
+using Fensavex.Framework.Core;
 
 namespace Fensavex.Framework.UI.Avatars
 {
