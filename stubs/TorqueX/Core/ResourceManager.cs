@@ -33,15 +33,9 @@ namespace GarageGames.Torque.Core
         /// </summary>
         public Resource<SpriteFont> LoadFont(string path)
         {
-            SpriteFont font;
-            try
-            {
-                font = GlobalContentManager.Load<SpriteFont>(path);
-            }
-            catch (ContentLoadException e) when (e.InnerException is FileNotFoundException || e.InnerException is DirectoryNotFoundException)
-            {
-                font = GetBlankFont();
-            }
+            string file = Path.Combine(System.AppContext.BaseDirectory, GlobalContentManager.RootDirectory,
+                path.Replace('\\', Path.DirectorySeparatorChar) + ".xnb");
+            SpriteFont font = File.Exists(file) ? GlobalContentManager.Load<SpriteFont>(path) : GetBlankFont();
 
             return new Resource<SpriteFont>(new InternalResource<SpriteFont>(font));
         }
