@@ -19,6 +19,7 @@ namespace GarageGames.Torque.Avatars
             public Action<int, GraphicsDevice> Render;
         }
 
+        // Avatars may register from the thread that loads a scene, so the list is locked.
         private List<AvatarEntry> _avatars;
 
         public AvatarComponent(Game game)
@@ -33,12 +34,18 @@ namespace GarageGames.Torque.Avatars
             entry.Avatar = avatar;
             entry.Update = update;
             entry.Render = render;
-            _avatars.Add(entry);
+            lock (_avatars)
+            {
+                _avatars.Add(entry);
+            }
         }
 
         public void UnregisterAvatar(object avatar)
         {
-            _avatars.RemoveAll(delegate(AvatarEntry entry) { return entry.Avatar == avatar; });
+            lock (_avatars)
+            {
+                _avatars.RemoveAll(delegate(AvatarEntry entry) { return entry.Avatar == avatar; });
+            }
         }
 
         /// <summary>
@@ -81,7 +88,7 @@ namespace GarageGames.Torque.Avatars
         /// </summary>
         public override void Update(GameTime gameTime)
         {
-            foreach (AvatarEntry entry in _avatars.ToArray())
+            foreach (AvatarEntry entry in GetAvatars())
             {
                 entry.Update(gameTime);
             }
@@ -93,11 +100,19 @@ namespace GarageGames.Torque.Avatars
         /// </summary>
         public override void Draw(GameTime gameTime)
         {
-            foreach (AvatarEntry entry in _avatars.ToArray())
+            foreach (AvatarEntry entry in GetAvatars())
             {
                 entry.Render(0, GraphicsDevice);
             }
             GraphicsDevice.SetRenderTarget(null);
+        }
+
+        private AvatarEntry[] GetAvatars()
+        {
+            lock (_avatars)
+            {
+                return _avatars.ToArray();
+            }
         }
     }
 }

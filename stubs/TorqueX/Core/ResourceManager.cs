@@ -38,12 +38,28 @@ namespace GarageGames.Torque.Core
             {
                 font = GlobalContentManager.Load<SpriteFont>(path);
             }
-            catch (ContentLoadException e) when (e.InnerException is FileNotFoundException || e.InnerException is DirectoryNotFoundException)
+            catch (ContentLoadException) when (!AssetFileExists(path))
             {
                 font = GetBlankFont();
             }
 
             return new Resource<SpriteFont>(new InternalResource<SpriteFont>(font));
+        }
+
+        /// <summary>
+        /// Whether the asset's .xnb file is where the ContentManager looks for it.
+        /// </summary>
+        private bool AssetFileExists(string path)
+        {
+            try
+            {
+                TitleContainer.OpenStream(Path.Combine(GlobalContentManager.RootDirectory, path) + ".xnb").Dispose();
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
