@@ -8,6 +8,8 @@ namespace GarageGames.Torque.Core
     {
         private static readonly TorqueObjectDatabase _instance = new TorqueObjectDatabase();
 
+        // Scene files are loaded on another thread and look materials up by name, so the list is
+        // locked.
         private List<TorqueObject> _objects = new List<TorqueObject>();
         private uint _lastObjectId;
 
@@ -27,10 +29,13 @@ namespace GarageGames.Torque.Core
                 return;
             }
 
-            obj.ObjectId = ++_lastObjectId;
+            lock (_objects)
+            {
+                obj.ObjectId = ++_lastObjectId;
+                _objects.Add(obj);
+            }
             obj.IsRegistered = true;
             obj.IsUnregistered = false;
-            _objects.Add(obj);
 
             foreach (TorqueComponent component in obj.Components)
             {
@@ -48,9 +53,12 @@ namespace GarageGames.Torque.Core
         /// </summary>
         public void Unregister(TorqueObject obj)
         {
-            if (!_objects.Remove(obj))
+            lock (_objects)
             {
-                return;
+                if (!_objects.Remove(obj))
+                {
+                    return;
+                }
             }
 
             foreach (TorqueComponent component in obj.Components)
@@ -72,7 +80,10 @@ namespace GarageGames.Torque.Core
                 return null;
             }
 
-            return _objects.Find(delegate(TorqueObject obj) { return obj.Name == name; });
+            lock (_objects)
+            {
+                return _objects.Find(delegate(TorqueObject obj) { return obj.Name == name; });
+            }
         }
 
         /// <summary>
@@ -80,7 +91,10 @@ namespace GarageGames.Torque.Core
         /// </summary>
         internal TorqueObject[] GetObjects()
         {
-            return _objects.ToArray();
+            lock (_objects)
+            {
+                return _objects.ToArray();
+            }
         }
     }
 }
