@@ -19,6 +19,7 @@ namespace Fensavex.Framework.Input
 		ActionKeyDown = (int)Keys.Down,
 		ActionKeyLeft = (int)Keys.Left,
 		ActionKeyRight = (int)Keys.Right,
+		ActionKeyEnter = (int)Keys.Enter,
 
 		KB_Up = ActionKeyUp,
 		KB_Down = ActionKeyDown,

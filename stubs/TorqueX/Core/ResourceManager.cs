@@ -33,11 +33,33 @@ namespace GarageGames.Torque.Core
         /// </summary>
         public Resource<SpriteFont> LoadFont(string path)
         {
-            string file = Path.Combine(System.AppContext.BaseDirectory, GlobalContentManager.RootDirectory,
-                path.Replace('\\', Path.DirectorySeparatorChar) + ".xnb");
-            SpriteFont font = File.Exists(file) ? GlobalContentManager.Load<SpriteFont>(path) : GetBlankFont();
+            SpriteFont font;
+            try
+            {
+                font = GlobalContentManager.Load<SpriteFont>(path);
+            }
+            catch (ContentLoadException) when (!AssetFileExists(path))
+            {
+                font = GetBlankFont();
+            }
 
             return new Resource<SpriteFont>(new InternalResource<SpriteFont>(font));
+        }
+
+        /// <summary>
+        /// Whether the asset's .xnb file is where the ContentManager looks for it.
+        /// </summary>
+        private bool AssetFileExists(string path)
+        {
+            try
+            {
+                TitleContainer.OpenStream(Path.Combine(GlobalContentManager.RootDirectory, path) + ".xnb").Dispose();
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
