@@ -1,18 +1,24 @@
 using Fensavex.Framework.Core;
 using Fensavex.Framework.UI.Elements;
 using Fensavex.Framework.UI.SceneManagement;
+using GarageGames.Torque.Core;
+using GarageGames.Torque.Materials;
 
 namespace Fensavex.Game.Poker.UILogic
 {
     /// <summary>
-    /// Initializer of the UI assembly named by config (UIInitilizerType). The game's scenes are
-    /// XML files, read with the XML type system that ComponentInitializer has already loaded, so
-    /// nothing else is set up here.
+    /// Initializer of the UI assembly named by config (UIInitilizerType): registers the material
+    /// that the scene files name, before any scene loads.
     /// </summary>
     public class UIAssemblyInitializer : IAssemblyInitializer
     {
+        public const string TextMaterialName = "UITextMaterial";
+
         public void Initialize()
         {
+            SimpleMaterial material = new SimpleMaterial("UITextEffect");
+            material.Name = TextMaterialName;
+            TorqueObjectDatabase.Instance.Register(material);
         }
     }
 
