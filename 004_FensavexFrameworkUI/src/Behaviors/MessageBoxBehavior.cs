@@ -93,7 +93,8 @@ namespace Fensavex.Framework.UI.Behaviors
         public bool OnCreate(object initParams)
         {
             // Init params of any other type are ignored and leave the text unset.
-            BindDescription(initParams as MessageBoxDescription);
+            _description = initParams as MessageBoxDescription;
+            BindDescription(_description);
             return false;
         }
 
