@@ -44,6 +44,7 @@ namespace Fensavex.Tests
             try
             {
                 UIScene scene = SceneSteps.Open(_game, IntroPath);
+                Assert.True(_game.RunUntil(() => scene.Scale.X < 1.0f));
                 Assert.True(_game.RunUntil(() => scene.Scale == Vector2.One));
 
                 IEventService events = _game.Service<IEventService>();

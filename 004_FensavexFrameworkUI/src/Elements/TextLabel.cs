@@ -107,8 +107,7 @@ namespace Fensavex.Framework.UI.Elements
         /// </remarks>
         public override void SetProperty(string propName, object propValue)
         {
-            // ScrollAmount and the autoscroll fields are not listed here, so they fall through to
-            // the base class. Values are cast directly, so a value of the wrong type throws.
+            // Values are cast directly, so a value of the wrong type throws.
             switch (propName)
             {
                 case "Color":
@@ -134,6 +133,18 @@ namespace Fensavex.Framework.UI.Elements
                     break;
                 case "ShadowPosition":
                     ShadowPosition = (Vector2)propValue;
+                    break;
+                case "ScrollAmount":
+                    ScrollAmount = (Vector2)propValue;
+                    break;
+                case "AutoscrollType":
+                    AutoscrollType = (AutoscrollType)propValue;
+                    break;
+                case "AutoscrollSpeed":
+                    AutoscrollSpeed = (float)propValue;
+                    break;
+                case "AutoscrollTimeout":
+                    AutoscrollTimeout = (float)propValue;
                     break;
                 default:
                     base.SetProperty(propName, propValue);
