@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Fensavex.Framework.Core;
 using Fensavex.Framework.Event;
 using Fensavex.Framework.Networking;
 using Fensavex.Framework.Players;
+using Fensavex.Framework.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Net;
@@ -85,6 +87,59 @@ namespace Fensavex.Tests
         public void Clear()
         {
             _posted.Clear();
+            _packets.Clear();
+        }
+
+        private readonly Serializer _serializer = new Serializer(TypeInfoStorage.Instance.TypeRegistrar);
+        private readonly List<KeyValuePair<NetworkGamer, NetworkEventPacket>> _packets = new List<KeyValuePair<NetworkGamer, NetworkEventPacket>>();
+
+        /// <summary>
+        /// Plays another machine: a gamer of it sends an event to a local gamer, serialized as
+        /// the program serializes its packets.
+        /// </summary>
+        public void Send(NetworkGamer remote, LocalNetworkGamer to, EventID id, EventComponentArgs args)
+        {
+            MemoryStream stream = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(stream);
+            _serializer.Serialize(new NetworkEventPacket(id, args), writer);
+            writer.Flush();
+            remote.Session.SimulateSendData(remote, to, stream.ToArray());
+        }
+
+        /// <summary>
+        /// Plays another machine: runs frames until an event with id has reached the remote
+        /// gamer as a packet; returns its args.
+        /// </summary>
+        public T WaitForPacket<T>(NetworkGamer remote, EventID id) where T : EventComponentArgs
+        {
+            NetworkEventPacket found = null;
+            Assert.True(_game.RunUntil(delegate
+            {
+                TakePackets(remote);
+                found = _packets.Find(p => p.Key == remote && p.Value.ID == id).Value;
+                return found != null;
+            }, 120), "no packet " + id.Name);
+            return (T)found.Args;
+        }
+
+        public int PacketCount(NetworkGamer remote, EventID id)
+        {
+            TakePackets(remote);
+            return _packets.FindAll(p => p.Key == remote && p.Value.ID == id).Count;
+        }
+
+        /// <summary>
+        /// Each packet taken must hold only whole NetworkEventPackets.
+        /// </summary>
+        private void TakePackets(NetworkGamer remote)
+        {
+            foreach (byte[] data in remote.Session.SimulateTakePackets(remote))
+            {
+                foreach (object packet in _serializer.Deserialize(new BinaryReader(new MemoryStream(data))))
+                {
+                    _packets.Add(new KeyValuePair<NetworkGamer, NetworkEventPacket>(remote, Assert.IsType<NetworkEventPacket>(packet)));
+                }
+            }
         }
 
         public void Dispose()
