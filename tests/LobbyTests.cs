@@ -71,6 +71,25 @@ namespace Fensavex.Tests
         }
 
         [Fact]
+        public void AGamerJoiningAsTheHostGetsItsOwnRulesLearnsOnceThatTheHostIsReady()
+        {
+            using (NetworkTestHelper net = Helper())
+            {
+                IMatchMaking mm = net.MatchMaking;
+                mm.CreateSession(NetworkSessionType.SystemLink, net.SignedIn(), 4, 0, false, false, 7, null);
+                net.WaitFor<NetworkSessionCreateResultArgs>(MatchMakingEvent.NetworkSessionCreated);
+                // Its join is handled in the frame the host's own rules reach the host.
+                NetworkGamer remote = mm.CurrentSession.SimulateRemoteGamerJoin("Remote1");
+
+                Assert.Equal(7, net.WaitForPacket<NetworkDataRulesArgs>(remote, NetworkEvent.NetworkDataRulesEvent).Rules);
+                Assert.Equal(mm.LocalGamers[0].Gamertag, net.WaitForPacket<NetworkPlayerRulesReadyArgs>(remote, NetworkEvent.NetworkPlayerRulesReady).GamerTag);
+                net.WaitForPacket<NetworkPlayerAvatarArgs>(remote, NetworkEvent.NetworkPlayerAvatarReady);
+                _game.RunFrames(5);
+                Assert.Equal(1, net.PacketCount(remote, NetworkEvent.NetworkPlayerRulesReady));
+            }
+        }
+
+        [Fact]
         public void JoinerAdoptsTheHostsRulesReportsReadyAndLobbyScreenAndDropsAGamerThatLeft()
         {
             using (NetworkTestHelper net = Helper())

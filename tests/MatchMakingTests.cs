@@ -118,7 +118,7 @@ namespace Fensavex.Tests
                 TakePackets(remote);
                 found = _packets.Find(p => p.Key == remote && p.Value.ID == id).Value;
                 return found != null;
-            }, 120), "no packet " + id.Name);
+            }, 120), "no packet " + id.Name + ": " + string.Join(",", _packets.ConvertAll(p => p.Value.ID.Name)) + " players " + Players.Count);
             return (T)found.Args;
         }
 

@@ -360,6 +360,10 @@ namespace Fensavex.Framework.Networking
             ILivePlayer receiverPlayer = typedArgs.To as ILivePlayer;
             ILobbyPlayer receiverLobbyPlayer = typedArgs.To as ILobbyPlayer;
 
+            // The receiver has the rules from now on, so a gamer joining before its own ready
+            // report comes back is told by OnGamerJoined.
+            receiverLobbyPlayer.IsDataReady = true;
+
             // Go through all players and set their status.
             for (int i = 0; i < players.Count; i++)
             {
