@@ -85,22 +85,23 @@ namespace Fensavex.Framework.Networking
             // left the session is skipped.
             if (data.Count > 0 && !sender.IsDisposed && !gamer.IsDisposed && !sender.HasLeftSession && !gamer.HasLeftSession)
             {
-
-                for (int i = 0; i < data.Count; i++)
-                {
-                    // Every item in the list is written into the one shared PacketWriter, so they
-                    // go out together as a single packet.
-                    _serializer.Serialize(data[i], _packetWriter);
-                }
-
                 try
                 {
-                    // A failed send is swallowed, so that batch is lost with no retry and no
-                    // report.
+                    for (int i = 0; i < data.Count; i++)
+                    {
+                        // Every item in the list is written into the one shared PacketWriter, so they
+                        // go out together as a single packet.
+                        _serializer.Serialize(data[i], _packetWriter);
+                    }
+
+                    // A failed serialization or send is swallowed, so that batch is lost with no
+                    // retry and no report.
                     sender.SendData(_packetWriter, options, gamer);
                 }
                 catch (Exception )
                 {
+                    // What the batch left in the shared writer must not lead the next packet.
+                    _packetWriter = new PacketWriter();
                 }
             }
         }
