@@ -150,7 +150,7 @@ namespace Fensavex.Framework.Serialization
           if (!isTypedArray)
           {
             // write object type if array has no typed elements
-            typeEntry = TypeRegistrar.FindSerializableTypeByType(obj.GetType());
+            typeEntry = TypeRegistrar.FindSerializableTypeByType(obj.GetType().IsArray ? typeof(Array) : obj.GetType());
             writer.Write(typeEntry.TypeID);
           }
 

@@ -22,8 +22,8 @@ namespace Fensavex.Framework.Serialization
                     writer.Write(false); //Is Null
 
                     // Item types must be registered; an unregistered type makes typeEntry null and
-                    // throws. Arrays are looked up by their exact type here, not as System.Array.
-                    SerializableTypeEntry typeEntry = TypeRegistrar.FindSerializableTypeByType(item.GetType());
+                    // throws. Arrays are looked up under their registered System.Array entry.
+                    SerializableTypeEntry typeEntry = TypeRegistrar.FindSerializableTypeByType(item.GetType().IsArray ? typeof(Array) : item.GetType());
                     writer.Write(typeEntry.TypeID);
                     // WriteObjectData is called directly because the ID was already written, so
                     // the formatter's own ID is not written twice.
