@@ -126,6 +126,9 @@ namespace Fensavex.Framework.GameLogic
             lock (_syncObj)
             {
                 _isFreezed = false;
+                if (_game != null)
+                    _game.UnFreeze();
+
                 SendResponse(GameHolderEvent.GameUnFreezed, _game == null ? false : true);
             }
         }
