@@ -363,14 +363,12 @@ namespace Fensavex.Framework.Animation
                         break;
                     }
 
-                    // Goto and Stop were handled above; a None frame loops here forever without
-                    // advancing.
-                    if (Frames[lastPlayedFrame].FrameType != AnimationFrameType.Regular &&
-                        Frames[lastPlayedFrame].FrameType != AnimationFrameType.Trigger)
+                    // A Goto reached through a Goto is followed on the next pass.
+                    if (Frames[lastPlayedFrame].FrameType == AnimationFrameType.Goto)
                         continue;
 
-                    // Regular and Trigger frames are skipped, so their trigger callbacks never
-                    // fire during a fast forward.
+                    // Other frames are skipped, so their trigger callbacks never fire during a
+                    // fast forward.
                     lastPlayedFrame++;
                 }
             }
@@ -483,12 +481,11 @@ namespace Fensavex.Framework.Animation
                     }
 
                     /// all properties are sampled, now check to trigger end of animation
-                    if (startFrame == endFrame)
+                    if (evaluatedFrame == Frames.Length - 1)
                     {
-                        stopAnimation = true;
-                        // The value just assigned is overwritten; OnAnimationFinished always
-                        // returns true.
-                        stopAnimation = OnAnimationFinished(currentTime, endFrame);
+                        // The last frame ends the animation in this same update, as a Stop does.
+                        evaluateStart = false;
+                        stopAnimation = OnAnimationFinished(currentTime, evaluatedFrame);
                     }
                 }
                 else if (AnimationFrameType.Stop == Frames[evaluatedFrame].FrameType || startFrame == endFrame)
@@ -512,17 +509,20 @@ namespace Fensavex.Framework.Animation
         /// <returns>True if animation terminates with call of callback</returns>
         private bool OnAnimationFinished(float time, int finishedFrame)
         {
-            if (_runningAnimation.StateCallback != null)
+            AnimationStateChangedDelegate callback = _runningAnimation.StateCallback;
+            Object callbackContext = _runningAnimation.StateCallbackContext;
+
+            /// flush running animation before invokation, so the callback may start a
+            /// new one (user loop sequences)
+            _runningAnimation = null;
+
+            if (callback != null)
             {
-                _runningAnimation.StateCallback(
-                    _runningAnimation.StateCallbackContext,
+                callback(
+                    callbackContext,
                     AnimationState.Finished,
                     Frames[finishedFrame].Name);
             }
-
-            /// flush callback after invokation to perform null value checks, and to
-            /// allow user loop sequences
-            _runningAnimation = null;
 
             return true;
         }

@@ -26,13 +26,17 @@ namespace Fensavex.Framework.Animation
                     throw new InvalidParentException();
                 }
 
-                // Every child, comments included, must have a registered tag loader; an unknown
+                // Every child other than a comment must have a registered tag loader; an unknown
                 // tag throws XmlTypeResolveException.
                 ArrayList paramAttrs = new ArrayList();
                 for (int i = 0; i < node.ChildNodes.Count; i++)
                 {
                     // Get child node.
                     XmlNode paramNode = node.ChildNodes[i];
+
+                    // Skip comments.
+                    if (XmlNodeType.Comment == paramNode.NodeType)
+                        continue;
                     
                     // Get node loader.
                     INodeLoader nodeLoader = XmlTagNodeLoaderContainer.GetTagMapping(paramNode.Name);
