@@ -231,8 +231,7 @@ namespace Fensavex.Framework.Core
                     // restart if recurrent
                     if (entry.Recurrent)
                     {
-                        // Once rearmed, the entry's EndTime is in the future, so the sweep below
-                        // keeps it.
+                        // Rearmed; the sweep below keeps recurrent timers.
                         entry.StartTime = now;
                     }
                 }
@@ -329,7 +328,7 @@ namespace Fensavex.Framework.Core
 
             public bool ExpiredPredicate(TimerEntry timerEntry)
             {
-                return timerEntry.EndTime <= _now;
+                return !timerEntry.Recurrent && timerEntry.EndTime <= _now;
             }
         }
 
