@@ -50,7 +50,7 @@ namespace Fensavex.Framework.Event
             public int CompareTo(object obj)
             {
                 EventInitEntry entry = (EventInitEntry)obj;
-                return _key.CompareTo(entry.Key);
+                return string.CompareOrdinal(_key, entry.Key);
             }
         }
 
