@@ -23,7 +23,7 @@ namespace Fensavex.Tests
             Assert.Equal("data\\ui\\scenes\\mainmenu.xml", config.GetString("StartupNavigationPath"));
             Assert.Equal(0.6f, config.GetFloat("DefaultMusicVolume"));
             Assert.Equal("Poker", config.GetString("ContainerName"));
-            Assert.Equal("Player1.settings", string.Format(config.GetString("ProfileName"), "Player1"));
+            Assert.Equal("{0}.settings", config.GetString("ProfileName"));
         }
 
         [Fact]
