@@ -1,5 +1,5 @@
 // Stand-in for XNA's Xbox LIVE parts (Microsoft.Xna.Framework.GamerServices.Guide), which MonoGame
-// lacks; not rebuilt: no system overlay is ever shown.
+// lacks; not rebuilt: no system overlay is shown (a test may mark it shown).
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -16,17 +16,27 @@ namespace Microsoft.Xna.Framework.GamerServices
     }
 
     /// <summary>
-    /// The overlay never shows. Dialogs answer, after their Begin call has returned, as dismissed
+    /// The overlay shows only while a test sets SimulateVisible. Dialogs answer, after their Begin call has returned, as dismissed
     /// (no button, no text); the storage device selector answers with the one device. The LIVE
     /// screens have nothing to show and return at once. The game runs in trial mode.
     /// </summary>
     public static class Guide
     {
         private static volatile bool _simulateTrialMode = true;
+        private static volatile bool _simulateVisible;
 
         public static bool IsVisible
         {
-            get { return false; }
+            get { return _simulateVisible; }
+        }
+
+        /// <summary>
+        /// For tests only: true marks the overlay shown, false (the default) hidden.
+        /// </summary>
+        public static bool SimulateVisible
+        {
+            get { return _simulateVisible; }
+            set { _simulateVisible = value; }
         }
 
         public static bool IsTrialMode
