@@ -148,6 +148,11 @@ namespace Fensavex.Framework.Sound
         /// <param name="gameTime">The current GameTime.</param>
         public override void Update(GameTime gameTime)
         {
+            // XACT advances its cues here: clip events, stop detection and the end of each sound.
+            if (_audioEngine != null)
+            {
+                _audioEngine.Update();
+            }
             // The list is locked because play and query calls may come from other threads while
             // Update runs.
             lock (_cueSoundItems)
