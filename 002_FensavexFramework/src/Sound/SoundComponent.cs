@@ -433,10 +433,11 @@ namespace Fensavex.Framework.Sound
             Cue cue = _soundBank.GetCue(musicName);
             if (cue != null)
             {
-                // The old music is queued for disposal through the sound list without being
-                // stopped here, so it keeps playing until it ends on its own.
+                // The old music is stopped as StopMusic stops it and queued for disposal through
+                // the sound list.
                 if (_currentMusic != null)
                 {
+                    _currentMusic.Cue.Stop(AudioStopOptions.AsAuthored);
                     lock (_cueSoundItems)
                     {
                         _cueSoundItems.Add(new SoundCueItem(_currentMusic.Cue, null, null));
@@ -533,8 +534,8 @@ namespace Fensavex.Framework.Sound
         public void SetVolume(string categoryName, float volume)
         {
             // The value is stored so UpdateSoundVolumes can reapply every category later.
-            _categoryVolumes[categoryName] = volume;
             SetVolumeInternal(categoryName, volume);
+            _categoryVolumes[categoryName] = volume;
         }
         #endregion
 
