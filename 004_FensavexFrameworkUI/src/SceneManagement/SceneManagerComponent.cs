@@ -239,7 +239,7 @@ namespace Fensavex.Framework.UI.SceneManagement
 
 		public UIScene NavigateBack()
 		{
-			if (_currentScene != _InvalidSceneIndex && _scenes.Count > 1)
+			if (_currentScene > 0)
 			{
 				// HOTFIX: DONT USE GetActiveScene here in order to bypass the repeated navigate
 				// to previous scene exception. sometimes the fix will be more complex but for
@@ -407,7 +407,7 @@ namespace Fensavex.Framework.UI.SceneManagement
 				throw new ArgumentNullException("scene");
 			}
 			// Only scenes on the stack are unloaded and removed here. The cache entry is left as
-			// is.
+			// is. Removing the current scene or one below it moves the current index down by one.
 			int index = FindSceneIndex(scene);
 
 			bool result = !(index == _InvalidSceneIndex);
@@ -415,6 +415,10 @@ namespace Fensavex.Framework.UI.SceneManagement
 			{
 				_sceneLoader.UnloadScene(scene);
 				_scenes.RemoveAt(index);
+				if (index <= _currentScene)
+				{
+					--_currentScene;
+				}
 			}
 
 			return result;
@@ -668,7 +672,7 @@ namespace Fensavex.Framework.UI.SceneManagement
             if (TransitionPending == false && _contentLoadPending == false) 
             {
                 SceneNavigateBackEventArgs sceneArgs = args as SceneNavigateBackEventArgs;
-                if (args == null)
+                if (sceneArgs == null)
                 {
                     NavigateBack();
                 }
