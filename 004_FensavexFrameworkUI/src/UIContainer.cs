@@ -978,6 +978,10 @@ namespace Fensavex.Framework.UI
                     Text = (string)propValue;
                     break;
 
+                case "ControlID":
+                    ControlID = (string)propValue;
+                    break;
+
                 case "Timeline":
                     Timeline = (AnimationTimeline)propValue;
                     break;
@@ -1067,7 +1071,7 @@ namespace Fensavex.Framework.UI
         /// <returns>Current value of assigned member</returns>
         public virtual object GetProperty(string propName)
         {
-            // Read-only entries such as Parent, ControlID and ControlHandle appear here but not in
+            // Read-only entries such as Parent and ControlHandle appear here but not in
             // SetProperty. An unknown name throws rather than returning null.
             switch (propName)
             {
