@@ -114,6 +114,15 @@ namespace Fensavex.Tests
             Assert.Equal(9, _list.CurrentSelection);
             Assert.True(Item(2).Focused);
             Assert.Empty(_selections);
+
+            // Three cards on three frames: one frame a card.
+            _list.SetDataSource(new ArrayList(new[] { "Ace", "King", "Queen" }));
+            _list.CurrentSelection = 2;
+            _game.RunFrames(2);
+            Assert.Equal(new Vector2(100f, 0f), _list.FindChildByName("Scroller").Position);
+            _list.CurrentSelection = 1;
+            _game.RunFrames(2);
+            Assert.Equal(new Vector2(50f, 0f), _list.FindChildByName("Scroller").Position);
         }
 
         [Fact]

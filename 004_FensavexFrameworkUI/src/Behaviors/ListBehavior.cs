@@ -583,17 +583,17 @@ namespace Fensavex.Framework.UI.Behaviors
     }
 
     /// <summary>
-    /// Gives selection divided by count, so the last item never reaches 1.0. For example, selection
-    /// 9 of 10 gives 0.9.
+    /// Gives the selection's place from the first item (0.0) to the last (1.0). For example,
+    /// selection 9 of 10 gives 1.0; a single item gives 0.0.
     /// </summary>
     private double SelectionToPercents(int selection)
     {
-      return (double)selection / (double)DataSource.Count;
+      return DataSource.Count > 1 ? (double)selection / (double)(DataSource.Count - 1) : 0.0;
     }
 
     /// <summary>
-    /// Scales by the full frame count, not count minus one. For example, 0.9 with 10 frames gives
-    /// frame 9.
+    /// Maps a fraction onto frames 0 to N-1, as the progress bar does. For example, 0.9 with 3
+    /// frames gives frame 2.
     /// </summary>
     private int PercentsToFrameIndex(double percents)
     {
@@ -604,7 +604,7 @@ namespace Fensavex.Framework.UI.Behaviors
       {
         if( timeline.Frames != null && timeline.Frames.Length > 0 )
         {
-          return (int)Math.Round(percents * timeline.Frames.Length);
+          return (int)Math.Round(percents * (timeline.Frames.Length - 1));
         }
       }
       
@@ -637,7 +637,7 @@ namespace Fensavex.Framework.UI.Behaviors
   {
     public SelectionContext()
     {
-      _windowIndexEnd = -1;
+      _windowIndexStart = -1;
       _windowIndexEnd = -1;
       _currentSelection = -1;
     }
