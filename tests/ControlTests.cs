@@ -12,7 +12,7 @@ using Xunit;
 namespace Fensavex.Tests
 {
     /// <summary>
-    /// Controls of testscenes/controls.xml in the started game: three buttons linked for focus
+    /// Controls of data/ui/testscenes/controls.xml in the started game: three buttons linked for focus
     /// moves (Bottom starts disabled and links down to a name the scene lacks), and a panel with a
     /// child.
     /// </summary>

@@ -13,7 +13,7 @@ using Xunit;
 namespace Fensavex.Tests
 {
     /// <summary>
-    /// The list of testscenes/list.xml in the started game: three visual items over a data source of
+    /// The list of data/ui/testscenes/list.xml in the started game: three visual items over a data source of
     /// ten set as a screen's code sets it, a scroller of three frames, a tooltip per item.
     /// </summary>
     [Collection("Game")]

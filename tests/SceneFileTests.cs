@@ -37,8 +37,8 @@ namespace Fensavex.Tests
         [Fact]
         public void SceneFileGivesChildrenBehaviorsNavigationLinksTriggersAndUniqueIds()
         {
-            UIScene scene = _loader.LoadScene("testscenes\\controls.xml");
-            UIScene again = _loader.LoadScene("testscenes\\controls.xml");
+            UIScene scene = _loader.LoadScene("data\\ui\\testscenes\\controls.xml");
+            UIScene again = _loader.LoadScene("data\\ui\\testscenes\\controls.xml");
             try
             {
                 Assert.Equal("Controls", scene.Name);
@@ -92,8 +92,8 @@ namespace Fensavex.Tests
         [Fact]
         public void ATimelineFromAFileIsLoadedOnceAndClonedForLaterScenes()
         {
-            UIScene first = _loader.LoadScene("testscenes\\shared_timeline.xml");
-            UIScene second = _loader.LoadScene("testscenes\\shared_timeline.xml");
+            UIScene first = _loader.LoadScene("data\\ui\\testscenes\\shared_timeline.xml");
+            UIScene second = _loader.LoadScene("data\\ui\\testscenes\\shared_timeline.xml");
             try
             {
                 AnimationTimeline one = first.FindChildByName("Fader").Timeline;
@@ -113,8 +113,8 @@ namespace Fensavex.Tests
         [Fact]
         public void AnUnknownTagOrAComponentThatIsNoBehaviorStopsTheLoad()
         {
-            Assert.Throws<XmlTypeResolveException>(() => _loader.LoadScene("testscenes\\bad_tag.xml"));
-            Assert.Throws<InvalidChildException>(() => _loader.LoadScene("testscenes\\bad_component.xml"));
+            Assert.Throws<XmlTypeResolveException>(() => _loader.LoadScene("data\\ui\\testscenes\\bad_tag.xml"));
+            Assert.Throws<InvalidChildException>(() => _loader.LoadScene("data\\ui\\testscenes\\bad_component.xml"));
         }
     }
 }

@@ -14,12 +14,12 @@ namespace Fensavex.Tests
 {
     /// <summary>
     /// Steps on the started game's scene stack for the UI tests: scene files of the tests
-    /// (testscenes/) opened through the navigation events, input posted as the input service posts
+    /// (data/ui/testscenes/) opened through the navigation events, input posted as the input service posts
     /// it, and the way back to the main menu the start left on top.
     /// </summary>
     internal static class SceneSteps
     {
-        public const string Folder = "testscenes\\";
+        public const string Folder = "data\\ui\\testscenes\\";
 
         public static void Post(EventID eventID, EventComponentArgs args)
         {
@@ -95,7 +95,7 @@ namespace Fensavex.Tests
         public void ForwardLoadsTheSceneFilePlaysItsTransitionAndBackDiscardsIt()
         {
             UIScene main = _scenes.GetActiveScene();
-            SceneSteps.Post(UILibEvents.Scene_NavigateForward, new SceneNavigateForwardEventArgs("testscenes\\nav_a.xml", false, null));
+            SceneSteps.Post(UILibEvents.Scene_NavigateForward, new SceneNavigateForwardEventArgs("data\\ui\\testscenes\\nav_a.xml", false, null));
             _game.Game.RunOneFrame();
             // The file is loaded by a worker; the scene comes in with the ready event of a later frame.
             Assert.Same(main, _scenes.GetActiveScene());

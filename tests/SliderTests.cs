@@ -13,7 +13,7 @@ using Xunit;
 namespace Fensavex.Tests
 {
     /// <summary>
-    /// A screen's legend formatter, named by testscenes/slider.xml: the template with the value put in.
+    /// A screen's legend formatter, named by data/ui/testscenes/slider.xml: the template with the value put in.
     /// </summary>
     public class TemplateFormatter : IUITextFormatter
     {
@@ -24,7 +24,7 @@ namespace Fensavex.Tests
     }
 
     /// <summary>
-    /// testscenes/slider.xml in the started game: the Volume slider (0 to 100 from 50, step 1,
+    /// data/ui/testscenes/slider.xml in the started game: the Volume slider (0 to 100 from 50, step 1,
     /// speeding up by 1 each 0.1 s of input kept within 0.5 s), the Chooser (0 to 2, with arrows)
     /// and the Bar progress bar (0 to 200, legend through TemplateFormatter). Each indicator's
     /// frames move it 10 units apart.
