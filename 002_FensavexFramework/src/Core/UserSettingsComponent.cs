@@ -398,9 +398,9 @@ namespace Fensavex.Framework.Core
                         Serializer serializer = new Serializer(TypeInfoStorage.Instance.TypeRegistrar);
                         object[] deserializedData = serializer.Deserialize(reader);
 
-                        // An empty deserialized array gives an empty table. If the first element
-                        // is not a Hashtable, the cast throws.
-                        Hashtable settings = (null != data && deserializedData.Length > 0) ?
+                        // An empty file (nothing deserialized) gives an empty table. If the first
+                        // element is not a Hashtable, the cast throws.
+                        Hashtable settings = (null != deserializedData && deserializedData.Length > 0) ?
                             (Hashtable)deserializedData[0] : new Hashtable();
 
                         lock (_userSettings[(int)playerIndex])
