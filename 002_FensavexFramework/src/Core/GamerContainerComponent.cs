@@ -209,6 +209,7 @@ namespace Fensavex.Framework.Core
 
         public override void Update(GameTime gameTime)
         {
+            UpdateOnlineState();
             base.Update(gameTime);
         }
 
