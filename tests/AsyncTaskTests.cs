@@ -7,46 +7,58 @@ using Xunit;
 namespace Fensavex.Tests
 {
     [Collection("Game")]
-    public class AsyncTaskTests
+    public class AsyncTaskTests : System.IDisposable
     {
         // Numbered ids start at one; this test's own ready event takes one no class uses.
         private static readonly EventID TaskReady = new EventID(int.MaxValue, "AsyncTaskTests.TaskReady");
 
         private readonly GameFixture _game;
+        private readonly List<AsyncTaskEventArgs> _ready = new List<AsyncTaskEventArgs>();
+        private int _readyThread;
 
         public AsyncTaskTests(GameFixture game)
         {
             _game = game;
+            _game.Service<IEventService>().Subscribe(TaskReady, this, delegate(EventID id, object sender, EventComponentArgs args)
+                { _readyThread = Thread.CurrentThread.ManagedThreadId; _ready.Add((AsyncTaskEventArgs)args); });
+            _game.RunFrames(1);
+        }
+
+        public void Dispose()
+        {
+            _game.Service<IEventService>().UnsubscribeAll(this);
+            _game.RunFrames(1);
         }
 
         [Fact]
         public void AWorkerRunsOffTheGameThreadAndItsResultIsPosted()
         {
-            IAsyncTaskService tasks = _game.Service<IAsyncTaskService>();
-            IEventService events = _game.Service<IEventService>();
-            List<AsyncTaskEventArgs> ready = new List<AsyncTaskEventArgs>();
-            int readyThread = 0;
-            events.Subscribe(TaskReady, this, delegate(EventID id, object sender, EventComponentArgs args)
-                { readyThread = Thread.CurrentThread.ManagedThreadId; ready.Add((AsyncTaskEventArgs)args); });
-            _game.RunFrames(1);
-
             int workerThread = 0;
-            tasks.AddTask(delegate(object context) { workerThread = Thread.CurrentThread.ManagedThreadId; return (int)context * 2; },
+            _game.Service<IAsyncTaskService>().AddTask(
+                delegate(object context) { workerThread = Thread.CurrentThread.ManagedThreadId; return (int)context * 2; },
                 21, TaskReady, "deal");
-            // No ready event for a fire-and-forget task; a task without a worker still reports.
-            tasks.AddTask(delegate(object context) { return "ignored"; }, null, null, null);
+
+            Assert.True(_game.RunUntil(() => _ready.Count == 1));
+            Assert.Equal("deal", _ready[0].EventContext);
+            Assert.Equal(42, _ready[0].Result);
+            Assert.Equal(Thread.CurrentThread.ManagedThreadId, _readyThread);
+            Assert.NotEqual(_readyThread, workerThread);
+        }
+
+        [Fact]
+        public void ATaskWithoutWorkerStillReportsAndOneWithoutReadyEventDoesNot()
+        {
+            IAsyncTaskService tasks = _game.Service<IAsyncTaskService>();
+            ManualResetEventSlim ran = new ManualResetEventSlim();
+            tasks.AddTask(delegate(object context) { ran.Set(); return "unreported"; }, null, null, "quiet");
             tasks.AddTask(null, null, TaskReady, "empty");
 
-            Assert.True(_game.RunUntil(() => ready.Count == 2));
+            Assert.True(ran.Wait(10000));
+            Assert.True(_game.RunUntil(() => _ready.Count == 1));
             _game.RunFrames(2);
-            events.UnsubscribeAll(this);
-
-            AsyncTaskEventArgs deal = ready.Find(a => (string)a.EventContext == "deal");
-            Assert.Equal(42, deal.Result);
-            Assert.Null(ready.Find(a => (string)a.EventContext == "empty").Result);
-            Assert.Equal(2, ready.Count);
-            Assert.Equal(Thread.CurrentThread.ManagedThreadId, readyThread);
-            Assert.NotEqual(readyThread, workerThread);
+            Assert.Single(_ready);
+            Assert.Equal("empty", _ready[0].EventContext);
+            Assert.Null(_ready[0].Result);
         }
     }
 }
