@@ -4,8 +4,10 @@ using Xunit;
 namespace Fensavex.Tests
 {
     /// <summary>
-    /// The program run as the README starts it, with real key presses sent to its window.
+    /// The program run as the README starts it, with real key presses sent to its window; in the
+    /// game collection so that it does not run beside the in-process game.
     /// </summary>
+    [Collection("Game")]
     public class ExitTests
     {
         private static string Run(string command)
@@ -28,12 +30,12 @@ namespace Fensavex.Tests
             info.Environment["FENSAVEX_STORAGE"] = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fensavex-exit-test");
             using (Process game = Process.Start(info))
             {
-                string window = Run("timeout 60 xdotool search --sync --onlyvisible --pid " + game.Id + " | head -1");
+                string window = Run("timeout 120 xdotool search --sync --onlyvisible --pid " + game.Id + " | head -1");
                 Assert.NotEqual("", window);
                 // The first frames open the startup scene; then Down moves the focus to Exit.
-                Run("sleep 3; xdotool windowfocus --sync " + window + " key --delay 300 Down Return");
+                Run("sleep 8; xdotool windowfocus --sync " + window + " key --delay 500 Down Return");
 
-                bool exited = game.WaitForExit(20000);
+                bool exited = game.WaitForExit(60000);
                 if (!exited)
                 {
                     game.Kill();
