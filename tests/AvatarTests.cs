@@ -13,7 +13,7 @@ namespace Fensavex.Tests
     [Collection("Game")]
     public class AvatarTests
     {
-        private const string AvatarPath = "scenes\\avatar.xml";
+        private const string AvatarFile = "avatar.xml";
         private readonly GameFixture _game;
 
         public AvatarTests(GameFixture game)
@@ -26,7 +26,7 @@ namespace Fensavex.Tests
         /// </summary>
         private AvatarElement ShowAvatar()
         {
-            UIScene scene = SceneSteps.Open(_game, AvatarPath);
+            UIScene scene = SceneSteps.Open(_game, AvatarFile, false);
             AvatarElement element = (AvatarElement)scene.FindChildByName("Avatar");
             SignedInGamer gamer = (SignedInGamer)_game.Service<IGamerContainer>().GetSignedInGamer(PlayerIndex.One).Gamer;
             element.AvatarSelector = new KnownAvatarSelector(gamer.Avatar, false, true);
@@ -61,7 +61,7 @@ namespace Fensavex.Tests
             }
             finally
             {
-                SceneSteps.ReturnToMainMenu(_game);
+                SceneSteps.BackToMainMenu(_game);
             }
         }
 
@@ -81,7 +81,7 @@ namespace Fensavex.Tests
             }
             finally
             {
-                SceneSteps.ReturnToMainMenu(_game);
+                SceneSteps.BackToMainMenu(_game);
             }
             Assert.True(target.IsDisposed);
         }

@@ -16,7 +16,7 @@ namespace Fensavex.Tests
     [Collection("Game")]
     public class MessageBoxTests
     {
-        private const string BoxPath = "scenes\\messagebox.xml";
+        private const string BoxPath = SceneSteps.Folder + "messagebox.xml";
         private readonly GameFixture _game;
 
         public MessageBoxTests(GameFixture game)
@@ -30,7 +30,7 @@ namespace Fensavex.Tests
         private UIScene ShowBox()
         {
             ISceneManager scenes = _game.Service<ISceneManager>();
-            SceneSteps.ReturnToMainMenu(_game);
+            SceneSteps.BackToMainMenu(_game);
             MessageBoxController.ShowMessageBox(BoxPath, "Achievement_FirstWin_Short", "Achievement_FirstWin_Full",
                 new string[] { "MainMenu_Help_Tooltip", "MainMenu_Exit_Tooltip" });
             Assert.True(_game.RunUntil(() => scenes.GetSceneCount() == 2 && !scenes.TransitionPending && scenes.GetActiveScene().Focused));
@@ -56,8 +56,8 @@ namespace Fensavex.Tests
                 UIContainer noButton = box.FindChildByName("NoButton");
                 Assert.Equal("Leaves the game.", noButton.Text);
 
-                SceneSteps.Press(_game, InputActionID.ActionKeyDown);
-                SceneSteps.Press(_game, InputActionID.ActionKeyEnter);
+                SceneSteps.Key(_game, InputActionID.ActionKeyDown);
+                SceneSteps.Key(_game, InputActionID.ActionKeyEnter);
                 Assert.True(_game.RunUntil(() => scenes.GetSceneCount() == 1 && !scenes.TransitionPending));
 
                 MessageBoxArgs result = Assert.Single(results);
@@ -69,7 +69,7 @@ namespace Fensavex.Tests
             finally
             {
                 _game.Service<IEventService>().UnsubscribeAll(owner);
-                SceneSteps.ReturnToMainMenu(_game);
+                SceneSteps.BackToMainMenu(_game);
             }
         }
 
@@ -85,7 +85,7 @@ namespace Fensavex.Tests
             }
             finally
             {
-                SceneSteps.ReturnToMainMenu(_game);
+                SceneSteps.BackToMainMenu(_game);
             }
         }
 
@@ -112,7 +112,7 @@ namespace Fensavex.Tests
             finally
             {
                 _game.Service<IEventService>().UnsubscribeAll(owner);
-                SceneSteps.ReturnToMainMenu(_game);
+                SceneSteps.BackToMainMenu(_game);
             }
         }
 

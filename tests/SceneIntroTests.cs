@@ -11,7 +11,7 @@ namespace Fensavex.Tests
     [Collection("Game")]
     public class SceneIntroTests
     {
-        private const string IntroPath = "scenes\\intro.xml";
+        private const string IntroFile = "intro.xml";
         private readonly GameFixture _game;
 
         public SceneIntroTests(GameFixture game)
@@ -27,14 +27,14 @@ namespace Fensavex.Tests
         {
             try
             {
-                UIScene scene = SceneSteps.Open(_game, IntroPath);
+                UIScene scene = SceneSteps.Open(_game, IntroFile, false);
                 Assert.True(_game.RunUntil(() => scene.Scale.X > 0.5f && scene.Scale.X < 1.0f));
                 Assert.True(_game.RunUntil(() => scene.Scale == Vector2.One));
                 Assert.Equal(scene.Scale, ((UIContainer)scene.FindChildByName("OkButton")).ActualScale);
             }
             finally
             {
-                SceneSteps.ReturnToMainMenu(_game);
+                SceneSteps.BackToMainMenu(_game);
             }
         }
 
@@ -43,7 +43,7 @@ namespace Fensavex.Tests
         {
             try
             {
-                UIScene scene = SceneSteps.Open(_game, IntroPath);
+                UIScene scene = SceneSteps.Open(_game, IntroFile, false);
                 Assert.True(_game.RunUntil(() => scene.Scale.X < 1.0f));
                 Assert.True(_game.RunUntil(() => scene.Scale == Vector2.One));
 
@@ -57,7 +57,7 @@ namespace Fensavex.Tests
             }
             finally
             {
-                SceneSteps.ReturnToMainMenu(_game);
+                SceneSteps.BackToMainMenu(_game);
             }
         }
     }

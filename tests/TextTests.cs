@@ -18,8 +18,8 @@ namespace Fensavex.Tests
     [Collection("Game")]
     public class TextTests
     {
-        private const string TextPath = "scenes\\text.xml";
-        private const string ScrollPath = "scenes\\scroll.xml";
+        private const string TextFile = "text.xml";
+        private const string ScrollFile = "scroll.xml";
         private readonly GameFixture _game;
 
         public TextTests(GameFixture game)
@@ -110,7 +110,7 @@ namespace Fensavex.Tests
             Assert.Null(fonts.GetFont("UIFont"));
             try
             {
-                UIScene scene = SceneSteps.Open(_game, TextPath);
+                UIScene scene = SceneSteps.Open(_game, TextFile, false);
                 _game.RunFrames(2);
                 Assert.Equal(Font.MeasureString("ABCD"), ((TextLabel)scene.FindChildByName("Left")).TextSize);
 
@@ -122,7 +122,7 @@ namespace Fensavex.Tests
             }
             finally
             {
-                SceneSteps.ReturnToMainMenu(_game);
+                SceneSteps.BackToMainMenu(_game);
             }
         }
 
@@ -131,14 +131,14 @@ namespace Fensavex.Tests
         {
             try
             {
-                UIScene scene = SceneSteps.Open(_game, TextPath);
+                UIScene scene = SceneSteps.Open(_game, TextFile, false);
                 _game.RunFrames(2);
                 // 10 characters (80 wide) in a box 40 wide centred at (640, 80).
                 Assert.Equal(Glyphs(620, 72, 5), Lit(Draw(), new Rectangle(580, 50, 160, 60), Color.White));
             }
             finally
             {
-                SceneSteps.ReturnToMainMenu(_game);
+                SceneSteps.BackToMainMenu(_game);
             }
         }
 
@@ -147,7 +147,7 @@ namespace Fensavex.Tests
         {
             try
             {
-                UIScene scene = SceneSteps.Open(_game, TextPath);
+                UIScene scene = SceneSteps.Open(_game, TextFile, false);
                 _game.RunFrames(2);
                 Color[] pixels = Draw();
                 Rectangle shadowed = new Rectangle(540, 130, 200, 60);
@@ -157,7 +157,7 @@ namespace Fensavex.Tests
             }
             finally
             {
-                SceneSteps.ReturnToMainMenu(_game);
+                SceneSteps.BackToMainMenu(_game);
             }
         }
 
@@ -165,7 +165,7 @@ namespace Fensavex.Tests
         public void SceneFileScrollsTextByItsAmountOrAutomaticallyBackAndForth()
         {
             XmlSceneLoader loader = new XmlSceneLoader();
-            UIScene loaded = loader.LoadScene(ScrollPath);
+            UIScene loaded = loader.LoadScene(SceneSteps.Folder + ScrollFile);
             TextLabel ticker = (TextLabel)loaded.FindChildByName("Ticker");
             Assert.Equal(new Vector2(16, 4), ((TextLabel)loaded.FindChildByName("Scrolled")).ScrollAmount);
             Assert.Equal(Fensavex.Framework.UI.Text.AutoscrollType.Horizontal, ticker.AutoscrollType);
@@ -174,7 +174,7 @@ namespace Fensavex.Tests
             loader.UnloadScene(loaded);
             try
             {
-                UIScene scene = SceneSteps.Open(_game, ScrollPath);
+                UIScene scene = SceneSteps.Open(_game, ScrollFile, false);
                 _game.RunFrames(2);
                 Assert.Equal(Glyphs(136, 68, 2), Lit(Draw(), new Rectangle(100, 50, 200, 60), Color.White));
 
@@ -186,7 +186,7 @@ namespace Fensavex.Tests
             }
             finally
             {
-                SceneSteps.ReturnToMainMenu(_game);
+                SceneSteps.BackToMainMenu(_game);
             }
         }
     }

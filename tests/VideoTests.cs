@@ -24,7 +24,7 @@ namespace Fensavex.Tests
         public void SceneWithAVideoPlayerCannotBeLoadedOnDesktopGL()
         {
             TargetInvocationException error = Assert.Throws<TargetInvocationException>(
-                () => new XmlSceneLoader().LoadScene("scenes\\video.xml"));
+                () => new XmlSceneLoader().LoadScene(SceneSteps.Folder + "video.xml"));
             Assert.IsType<NotImplementedException>(error.InnerException);
             Assert.Equal("Microsoft.Xna.Framework.Media.VideoPlayer", error.InnerException.TargetSite.DeclaringType.FullName);
         }

@@ -3,6 +3,7 @@ using Fensavex.Framework.Core;
 using Fensavex.Framework.Event;
 using Fensavex.Framework.GameLogic;
 using Fensavex.Framework.Networking;
+using Fensavex.Framework.Players;
 using Fensavex.Framework.UI.Elements;
 using Fensavex.Framework.UI.SceneManagement;
 using Microsoft.Xna.Framework;
@@ -23,7 +24,7 @@ namespace Fensavex.Tests
         }
 
         /// <summary>
-        /// The game the game holder is given from scenes\heldgame.xml.
+        /// The game the game holder is given from data\rules\heldgame.xml.
         /// </summary>
         public class HeldGame : IFensavexGame
         {
@@ -47,17 +48,21 @@ namespace Fensavex.Tests
         }
 
         /// <summary>
-        /// A test scene over the main menu, a held game and a session of the first gamer.
+        /// A test scene over the main menu, a held game and a session of the first gamer, who is in
+        /// the session's lobby.
         /// </summary>
         private UIScene StartPlaying()
         {
-            UIScene scene = SceneSteps.Open(_game, "scenes\\intro.xml");
+            UIScene scene = SceneSteps.Open(_game, "intro.xml", false);
             HeldGame.Terminations.Clear();
-            _game.Service<IEventService>().PostEvent(GameHolderEvent.CreateGame, null, new GameHolderCreateGameArgs("scenes\\heldgame.xml"));
+            _game.Service<IEventService>().PostEvent(GameHolderEvent.CreateGame, null, new GameHolderCreateGameArgs("data\\rules\\heldgame.xml"));
             IMatchMaking matchMaking = _game.Service<IMatchMaking>();
             matchMaking.CreateSession(NetworkSessionType.Local, new List<SignedInGamer> { Gamer(PlayerIndex.One) },
                 4, 0, false, false, null, null);
-            Assert.True(_game.RunUntil(() => matchMaking.IsSessionActive && _game.Service<IGameHolderService>().FensavexGame is HeldGame));
+            IPlayerContainer players = _game.Service<IPlayerContainer>();
+            int count = players.Count;
+            Assert.True(_game.RunUntil(() => matchMaking.IsSessionActive && players.Count > count
+                && _game.Service<IGameHolderService>().FensavexGame is HeldGame));
             return scene;
         }
 
@@ -78,10 +83,12 @@ namespace Fensavex.Tests
         {
             _game.Service<IEventService>().PostEvent(GameHolderEvent.ReleaseGame, null, null);
             _game.Service<IMatchMaking>().LeaveSession();
+            _game.RunFrames(5);
+            _game.Service<IPlayerContainer>().RemoveAll();
             GameZoneHelper.ZoneInfo.SetZone(zone);
             GameZoneHelper.ZoneInfo.ResetPlayerState();
             Assert.True(_game.RunUntil(() => _game.Service<IGameHolderService>().FensavexGame == null));
-            SceneSteps.ReturnToMainMenu(_game);
+            SceneSteps.BackToMainMenu(_game);
         }
 
         [Fact]
