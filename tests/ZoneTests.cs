@@ -139,7 +139,8 @@ namespace Fensavex.Tests
         }
 
         /// <summary>
-        /// The gamer container does not post the online change yet (issue 5), so the test posts it.
+        /// The stand-in has no LIVE, so no gamer is ever signed in to it and none can lose it: the
+        /// test posts the gamer container's online change itself.
         /// </summary>
         [Fact]
         public void LossOfLiveOfAnActiveGamerResetsOnlyInMultiplayer()
