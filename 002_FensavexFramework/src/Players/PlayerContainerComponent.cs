@@ -96,18 +96,18 @@ namespace Fensavex.Framework.Players {
 
         /// <summary>
         /// The replacement goes into the old player's slot and the old one is disposed. If the old
-        /// player is not in the list, Insert receives InvalidPlayerIndex.
+        /// player is not in the list, Insert throws before anything is disposed.
         /// </summary>
         public void ReplacePlayer(IPlayer player, IPlayer toPlayer) {
             int playerIndex = GetPlayerIndexByID(player.ID);
+
+            _players.Insert(playerIndex, toPlayer);
+            _players.Remove(player);
 
             IDisposable disposablePlayer = player as IDisposable;
             if (disposablePlayer != null) {
                 disposablePlayer.Dispose();
             }
-
-            _players.Insert(playerIndex, toPlayer);
-            _players.Remove(player);
         }
         #endregion
 
