@@ -27,6 +27,7 @@ namespace Fensavex.Tests
             private readonly Serializer _serializer = new Serializer(TypeInfoStorage.Instance.TypeRegistrar);
             private readonly List<KeyValuePair<NetworkGamer, NetworkEventPacket>> _received = new List<KeyValuePair<NetworkGamer, NetworkEventPacket>>();
             private readonly List<KeyValuePair<EventID, EventComponentArgs>> _heard = new List<KeyValuePair<EventID, EventComponentArgs>>();
+            private bool _inSession;
 
             public OtherMachine(GameFixture game, params EventID[] listenTo)
             {
@@ -66,6 +67,7 @@ namespace Fensavex.Tests
             /// </summary>
             public NetworkSession Host(SignedInGamer gamer)
             {
+                _inSession = true;
                 MatchMaking.CreateSession(NetworkSessionType.SystemLink, new List<SignedInGamer> { gamer }, 4, 0, false, false, null, null);
                 Assert.True(_game.RunUntil(() => MatchMaking.IsSessionActive && Players.FindPlayerByGamertag(gamer.Gamertag) != null, 60));
                 return MatchMaking.CurrentNetworkSession;
@@ -76,6 +78,7 @@ namespace Fensavex.Tests
             /// </summary>
             public NetworkSession Join(string hostGamertag)
             {
+                _inSession = true;
                 NetworkSession.SimulateRemoteSession(NetworkSessionType.SystemLink, hostGamertag, 4, null);
                 MatchMaking.SearchSession(NetworkSessionType.SystemLink, new List<SignedInGamer> { SignedIn(_game, PlayerIndex.One) }, null, null);
                 Assert.True(_game.RunUntil(() => MatchMaking.AvailableSessions != null, 60));
@@ -161,13 +164,18 @@ namespace Fensavex.Tests
             }
 
             /// <summary>
-            /// Leaves the lobby as its exit request does: players and session gone.
+            /// Stops listening; after a session, leaves the lobby as its exit request does: players
+            /// and session gone.
             /// </summary>
             public void Dispose()
             {
                 Events.UnsubscribeAll(this);
-                Events.PostEvent(MatchMakingEvent.RequestLobbyExit, this, null);
-                Assert.True(_game.RunUntil(() => !MatchMaking.IsSessionActive && Players.Count == 0, 60));
+                if (_inSession)
+                {
+                    Events.PostEvent(MatchMakingEvent.RequestLobbyExit, this, null);
+                    Assert.True(_game.RunUntil(() => !MatchMaking.IsSessionActive && Players.Count == 0, 60));
+                }
+                _game.RunFrames(1);
             }
         }
 

@@ -208,6 +208,8 @@ namespace Fensavex.Framework.Core.Leaderboards
                 us.Set(playerIndex, LeaderboardSettingsKey + leaderboardId.ToString(), save);
                 us.Set(playerIndex, LeaderboardResetDateSettingsKey + leaderboardId.ToString(), data.LastResetDate[leaderboardId]);
             }
+            IUserSettingsPersistService persist = (IUserSettingsPersistService)GameServiceHelper.GetService(typeof(IUserSettingsPersistService));
+            persist.Save(playerIndex);
         }
 
         private void UpdatePlayerStats(PlayerIndex playerIndex, IPlayer player, int leaderboardId, IComparable newStats)
@@ -343,6 +345,7 @@ namespace Fensavex.Framework.Core.Leaderboards
             IEventService es = (IEventService)GameServiceHelper.GetService(typeof(IEventService));
 
             es.Subscribe(UserSettingsEvents.UserSettingsLoadResult, this, new EventDelegate(OnUserSettingsReady));
+            es.Subscribe(GamerEvent.GamerSignedOut, this, new EventDelegate(OnPlayerSignedOut));
 
             es.Subscribe(MatchMakingEvent.LobbyPlayerJoined, this, new EventDelegate(OnLobbyPlayerJoined));
             es.Subscribe(MatchMakingEvent.NetworkGamerLeft, this, new EventDelegate(OnLobbyPlayerLeft));
@@ -375,6 +378,14 @@ namespace Fensavex.Framework.Core.Leaderboards
                 }
                 ReadSavedLeaderboardData(uArgs.PlayerIndex);
                 ProcessPendingLocalDataRequests();
+            }
+        }
+
+        private void OnPlayerSignedOut(EventID eventID, object sender, EventComponentArgs eventArgs)
+        {
+            lock (_leaderboardData)
+            {
+                ResetLeaderboardDataState(((SignInChangedEventArgs)eventArgs).Gamer.PlayerIndex);
             }
         }
 
@@ -667,11 +678,20 @@ namespace Fensavex.Framework.Core.Leaderboards
 
                     LeaderboardDataReadyArgs args = new LeaderboardDataReadyArgs();
                     args.PlayerIndex = playerIndex;
+                    args.LeaderboardId = leaderboardId;
                     args.MaxNumberOfRows = _leaderboards[leaderboardId].MaxNumberOfRows;
                     args.Records = data.Records[leaderboardId];
                     args.Sender = sender;
 
                     es.PostEvent(LeaderboardEvent.Leaderboard_DataReady, this, args);                    
+                }
+                else
+                {
+                    LeaderboardPendingLocalRequest request = new LeaderboardPendingLocalRequest();
+                    request.PlayerIndex = playerIndex;
+                    request.LeaderboardID = leaderboardId;
+                    request.Sender = sender;
+                    _pendingLocalReqList.Add(request);
                 }
             }
         }
@@ -688,7 +708,7 @@ namespace Fensavex.Framework.Core.Leaderboards
                     if (data.State == LeaderboardDataState.Ready)
                     {
                         LeaderboardPendingLocalRequest request = _pendingLocalReqList[i];
-                        SendDataReadyEvent(request.PlayerIndex, request.LeaderboardID, this);
+                        SendDataReadyEvent(request.PlayerIndex, request.LeaderboardID, request.Sender);
                         request.Processed = true;
                         _pendingLocalReqList[i] = request;
 					}
@@ -903,6 +923,8 @@ namespace Fensavex.Framework.Core.Leaderboards
             public PlayerIndex PlayerIndex { get; set; }
 
             public int LeaderboardID { get; set; }
+
+            public object Sender { get; set; }
 
             public bool Processed { get; set; }
 
