@@ -47,6 +47,8 @@ namespace Fensavex.Tests
                 IUserSettingsService settings = _game.Service<IUserSettingsService>();
                 IGamerContainer gamers = _game.Service<IGamerContainer>();
                 Assert.True(_game.RunUntil(() => gamers.IsSignedInGamer(Gamertag) && settings.AreSettingsReady(Index), 120));
+                // The load result reaches the other components on the next frames.
+                _game.RunFrames(2);
             }
 
             /// <summary>
@@ -110,6 +112,70 @@ namespace Fensavex.Tests
             return stats;
         }
 
+        /// <summary>
+        /// The sync messages' types are the framework's own (internal): the other machine builds
+        /// and reads them by name.
+        /// </summary>
+        private static EventComponentArgs SyncArgs(string kind, Hashtable records)
+        {
+            Type type = typeof(LeaderboardRecord).Assembly.GetType("Fensavex.Framework.Core.Leaderboards.LeaderboardSync" + kind + "Args");
+            EventComponentArgs args = (EventComponentArgs)Activator.CreateInstance(type, true);
+            type.GetProperty("GamerTag").SetValue(args, "");
+            type.GetProperty("Records").SetValue(args, records);
+            return args;
+        }
+
+        private static Array SyncRecords(params object[] gamertagsAndDates)
+        {
+            Type type = typeof(LeaderboardRecord).Assembly.GetType("Fensavex.Framework.Core.Leaderboards.LeaderboardSyncRecord");
+            Array records = Array.CreateInstance(type, gamertagsAndDates.Length / 2);
+            for (int i = 0; i < records.Length; i++)
+            {
+                object record = Activator.CreateInstance(type);
+                type.GetProperty("GamerTag").SetValue(record, gamertagsAndDates[2 * i]);
+                type.GetProperty("LastSyncDate").SetValue(record, gamertagsAndDates[2 * i + 1]);
+                records.SetValue(record, i);
+            }
+            return records;
+        }
+
+        private static LeaderboardRecord Record(string gamertag, int stats, DateTime lastSync)
+        {
+            LeaderboardRecord record = new LeaderboardRecord();
+            record.GamerTag = gamertag;
+            record.GamerStats = stats;
+            record.LastSyncDate = lastSync;
+            return record;
+        }
+
+        private static object Board(EventComponentArgs args, int board)
+        {
+            return ((Hashtable)args.GetType().GetProperty("Records").GetValue(args))[board];
+        }
+
+        private static string[] Gamertags(Array records)
+        {
+            string[] gamertags = new string[records.Length];
+            for (int i = 0; i < records.Length; i++)
+            {
+                object record = records.GetValue(i);
+                gamertags[i] = (string)record.GetType().GetProperty("GamerTag").GetValue(record);
+            }
+            return gamertags;
+        }
+
+        private LocalNetworkGamer LocalGamerOf(NetworkSession session, PlayerIndex index)
+        {
+            foreach (LocalNetworkGamer gamer in session.LocalGamers)
+            {
+                if (gamer.SignedInGamer.PlayerIndex == index)
+                {
+                    return gamer;
+                }
+            }
+            return null;
+        }
+
         [Fact]
         public void StatsWrittenAfterTheSettingsLoadAreReadBackPersistedAndCutToTheBoardsRows()
         {
@@ -117,7 +183,7 @@ namespace Fensavex.Tests
             using (SynchronizationTests.OtherMachine events = new SynchronizationTests.OtherMachine(_game, LeaderboardEvent.Leaderboard_DataReady, UserSettingsEvents.UserSettingsSaveResult))
             using (FreshProfile profile = new FreshProfile(_game, PlayerIndex.Two, "Lb"))
             {
-                Assert.Equal(2, boards.GetLeaderboardCount());
+                Assert.Equal(4, boards.GetLeaderboardCount());
                 Assert.Equal(10, boards.GetLeaderboardById(1).MaxNumberOfRows);
 
                 // Asked before the settings have loaded, answered once they have.
@@ -146,6 +212,115 @@ namespace Fensavex.Tests
                 LeaderboardRecord[] kept = Read(events, profile.Index, 1);
                 Assert.Equal(new object[] { 10, 20, 30, 40, 50, 55, 60, 70, 80, 90 }, Array.ConvertAll(kept, r => (object)r.GamerStats));
                 Assert.Equal(300, Stats(Read(events, profile.Index, 2))[profile.Gamertag]);
+            }
+        }
+
+        [Fact]
+        public void BoardsWhosePeriodHasPassedSinceTheirLastResetAreEmptiedOnLoad()
+        {
+            ILeaderboardService boards = _game.Service<ILeaderboardService>();
+            IUserSettingsService settings = _game.Service<IUserSettingsService>();
+            using (SynchronizationTests.OtherMachine events = new SynchronizationTests.OtherMachine(_game, LeaderboardEvent.Leaderboard_DataReady, UserSettingsEvents.UserSettingsSaveResult))
+            using (FreshProfile profile = new FreshProfile(_game, PlayerIndex.Two, "Lb"))
+            {
+                profile.WaitUntilLoaded();
+                for (int board = 1; board <= 4; board++)
+                {
+                    boards.WriteStats(profile.Index, Player("Ann"), board, board * 10);
+                }
+                boards.PersistStats(profile.Index);
+                Assert.True(events.Heard<UserSettingsEventArgs>(UserSettingsEvents.UserSettingsSaveResult).Result);
+
+                // The boards were last reset: never 2000, week 8 days ago, month last month, year this January.
+                DateTime now = DateTime.Now;
+                settings.Set(profile.Index, "__LeaderboardResetDate__1", new DateTime(2000, 1, 1));
+                settings.Set(profile.Index, "__LeaderboardResetDate__2", now.AddDays(-8));
+                settings.Set(profile.Index, "__LeaderboardResetDate__3", new DateTime(now.Year, now.Month, 1).AddDays(-1));
+                settings.Set(profile.Index, "__LeaderboardResetDate__4", new DateTime(now.Year, 1, 1));
+                _game.Service<IUserSettingsPersistService>().Save(profile.Index);
+                Assert.True(events.Heard<UserSettingsEventArgs>(UserSettingsEvents.UserSettingsSaveResult).Result);
+
+                profile.SignInAgain();
+                Assert.Single(Read(events, profile.Index, 1));
+                Assert.Empty(Read(events, profile.Index, 2));
+                Assert.Empty(Read(events, profile.Index, 3));
+                Assert.Single(Read(events, profile.Index, 4));
+            }
+        }
+
+        [Fact]
+        public void ExpireControllersOfTheBoardsTellWhenTheirPeriodHasPassed()
+        {
+            ILeaderboardService boards = _game.Service<ILeaderboardService>();
+            DateTime now = DateTime.Now;
+            Assert.False(boards.GetLeaderboardById(1).ExpireConroller.IsExpired(DateTime.MinValue));
+            Assert.False(boards.GetLeaderboardById(2).ExpireConroller.IsExpired(now));
+            Assert.True(boards.GetLeaderboardById(2).ExpireConroller.IsExpired(now.AddDays(-8)));
+            Assert.False(boards.GetLeaderboardById(3).ExpireConroller.IsExpired(new DateTime(now.Year, now.Month, 1)));
+            Assert.True(boards.GetLeaderboardById(3).ExpireConroller.IsExpired(new DateTime(now.Year - 1, now.Month, 28)));
+            Assert.False(boards.GetLeaderboardById(4).ExpireConroller.IsExpired(new DateTime(now.Year, 1, 1)));
+            Assert.True(boards.GetLeaderboardById(4).ExpireConroller.IsExpired(new DateTime(now.Year - 1, 12, 31)));
+        }
+
+        [Fact]
+        public void BoardsSyncWithTheHostOfAnotherMachineWhenThisMachinesPlayerJoinsItsLobby()
+        {
+            ILeaderboardService boards = _game.Service<ILeaderboardService>();
+            using (FreshProfile profile = new FreshProfile(_game, PlayerIndex.Two, "Lb"))
+            using (SynchronizationTests.OtherMachine other = new SynchronizationTests.OtherMachine(_game, LeaderboardEvent.Leaderboard_DataReady))
+            {
+                profile.WaitUntilLoaded();
+                boards.WriteStats(profile.Index, Player(profile.Gamertag), 1, 50);
+                boards.WriteStats(profile.Index, Player("Carol"), 1, 30);
+                NetworkSession session = other.Join("LbHost");
+                LocalNetworkGamer local = LocalGamerOf(session, profile.Index);
+
+                // The host's rules reach the player, who joins the lobby and offers its boards.
+                other.Send(session.Host, local, NetworkEvent.NetworkDataRulesEvent, new NetworkDataRulesArgs(null));
+                EventComponentArgs initiate = other.Received<EventComponentArgs>(session.Host, LeaderboardEvent.Leaderboard_Synchronization_Initiate);
+                Assert.Equal(new string[] { profile.Gamertag, "Carol" }, Gamertags((Array)Board(initiate, 1)));
+                Assert.Empty((Array)Board(initiate, 2));
+
+                // The host sends newer records (its word on this machine's own player does not count)
+                // and asks for the player's own.
+                DateTime now = DateTime.UtcNow;
+                Hashtable update = new Hashtable();
+                update[1] = new LeaderboardRecord[] { Record("Dave", 70, now), Record("Carol", 35, now), Record(profile.Gamertag, 999, now) };
+                other.Send(session.Host, local, LeaderboardEvent.Leaderboard_Synchronization_DataUpdate, SyncArgs("DataReady", update));
+                Hashtable needed = new Hashtable();
+                needed[1] = new string[] { profile.Gamertag };
+                other.Send(session.Host, local, LeaderboardEvent.Leaderboard_Synchronization_DataNeeded, SyncArgs("DataNeeded", needed));
+
+                LeaderboardRecord[] sent = (LeaderboardRecord[])Board(other.Received<EventComponentArgs>(session.Host, LeaderboardEvent.Leaderboard_Synchronization_DataUpdate), 1);
+                Assert.Equal(profile.Gamertag, Assert.Single(sent).GamerTag);
+                Assert.Equal(50, sent[0].GamerStats);
+                Dictionary<string, object> merged = Stats(Read(other, profile.Index, 1));
+                Assert.Equal(3, merged.Count);
+                Assert.Equal(50, merged[profile.Gamertag]);
+                Assert.Equal(35, merged["Carol"]);
+                Assert.Equal(70, merged["Dave"]);
+            }
+        }
+
+        [Fact]
+        public void APeerStartingTheSyncIsSentWhatItLacksAndAskedForWhatThisMachineLacks()
+        {
+            ILeaderboardService boards = _game.Service<ILeaderboardService>();
+            using (FreshProfile profile = new FreshProfile(_game, PlayerIndex.Two, "Lb"))
+            using (SynchronizationTests.OtherMachine other = new SynchronizationTests.OtherMachine(_game))
+            {
+                profile.WaitUntilLoaded();
+                boards.WriteStats(profile.Index, Player(profile.Gamertag), 1, 50);
+                boards.WriteStats(profile.Index, Player("Carol"), 1, 30);
+                NetworkSession session = other.Join("LbHost");
+
+                Hashtable offered = new Hashtable();
+                offered[1] = SyncRecords("Eve", DateTime.UtcNow, "Carol", new DateTime(2000, 1, 1));
+                other.Send(session.Host, LocalGamerOf(session, profile.Index), LeaderboardEvent.Leaderboard_Synchronization_Initiate, SyncArgs("Initiate", offered));
+
+                LeaderboardRecord[] sent = (LeaderboardRecord[])Board(other.Received<EventComponentArgs>(session.Host, LeaderboardEvent.Leaderboard_Synchronization_DataUpdate), 1);
+                Assert.Equal(new string[] { "Carol", profile.Gamertag }, Array.ConvertAll(sent, r => r.GamerTag));
+                Assert.Equal(new string[] { "Eve" }, (string[])Board(other.Received<EventComponentArgs>(session.Host, LeaderboardEvent.Leaderboard_Synchronization_DataNeeded), 1));
             }
         }
     }
