@@ -323,5 +323,49 @@ namespace Fensavex.Tests
                 Assert.Equal(new string[] { "Eve" }, (string[])Board(other.Received<EventComponentArgs>(session.Host, LeaderboardEvent.Leaderboard_Synchronization_DataNeeded), 1));
             }
         }
+
+        [Fact]
+        public void ALobbyExitAskedWhileTheRulesArriveLeavesTheGameRunning()
+        {
+            IEventService events = _game.Service<IEventService>();
+            object lobbyScreen = new object();
+            using (SynchronizationTests.OtherMachine other = new SynchronizationTests.OtherMachine(_game))
+            {
+                NetworkSession session = other.Join("LbHost");
+                LocalNetworkGamer local = session.LocalGamers[0];
+                try
+                {
+                    // The player backs out of the lobby just as the host's rules come in.
+                    events.Subscribe(NetworkEvent.NetworkDataRulesEvent, lobbyScreen, delegate
+                    {
+                        events.PostEvent(MatchMakingEvent.RequestLobbyExit, lobbyScreen, null);
+                    });
+                    _game.RunFrames(1);
+                    other.Send(session.Host, local, NetworkEvent.NetworkDataRulesEvent, new NetworkDataRulesArgs(null));
+                    Assert.True(_game.RunUntil(() => !other.MatchMaking.IsSessionActive, 30));
+                    _game.RunFrames(5);
+                    Assert.Equal(0, other.Players.Count);
+                }
+                finally
+                {
+                    events.UnsubscribeAll(lobbyScreen);
+                }
+            }
+        }
+
+        [Fact]
+        public void APlayerJoiningTheLobbyWithAComputerPlayerAtTheTableStillOffersItsBoards()
+        {
+            using (FreshProfile profile = new FreshProfile(_game, PlayerIndex.Two, "Lb"))
+            using (SynchronizationTests.OtherMachine other = new SynchronizationTests.OtherMachine(_game))
+            {
+                profile.WaitUntilLoaded();
+                NetworkSession session = other.Join("LbHost");
+                other.Players.Add(new PlayerContainerTests.PlainPlayer(other.Players.CreatePlayerID(), "Computer"));
+
+                other.Send(session.Host, LocalGamerOf(session, profile.Index), NetworkEvent.NetworkDataRulesEvent, new NetworkDataRulesArgs(null));
+                Assert.NotNull(other.Received<EventComponentArgs>(session.Host, LeaderboardEvent.Leaderboard_Synchronization_Initiate));
+            }
+        }
     }
 }

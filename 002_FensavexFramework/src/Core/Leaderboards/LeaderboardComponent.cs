@@ -329,7 +329,7 @@ namespace Fensavex.Framework.Core.Leaderboards
         private void AddPlayerToActive(NetworkGamer gamer, string gamerTag, bool isLocal)
         {
             var playerContainer = GameServices<IPlayerContainer>.GetService();
-            IPlayer player = playerContainer.GetPlayerByIndex(playerContainer.GetPlayerIndexByID(gamer.Id));
+            IPlayer player = playerContainer.FindPlayerByID(gamer.Id);
             AddPlayerToActive(player, gamerTag, isLocal);
         }
         
@@ -419,12 +419,14 @@ namespace Fensavex.Framework.Core.Leaderboards
         {
             IPlayerContainer pcont = GameServices<IPlayerContainer>.GetService();
 
-            IPlayer localPlayer = pcont.GetPlayerByIndex(pcont.GetPlayerIndexByID((gamer.Id)));
+            IPlayer localPlayer = pcont.FindPlayerByID(gamer.Id);
 
             for (int i = 0; i < pcont.Count; ++i)
             {
                 IPlayer networkPlayer = pcont.GetPlayerByIndex(i);
-                if (!((networkPlayer as ILivePlayer).LiveGamer as NetworkGamer).IsLocal)
+                ILivePlayer livePlayer = networkPlayer as ILivePlayer;
+                NetworkGamer networkGamer = (null != livePlayer) ? livePlayer.LiveGamer as NetworkGamer : null;
+                if (null != networkGamer && !networkGamer.IsLocal)
                 {
                     InitiateSynchronizingLeaderboardData(localPlayer, networkPlayer);
                 }
