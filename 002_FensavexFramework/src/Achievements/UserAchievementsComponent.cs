@@ -40,11 +40,15 @@ namespace Fensavex.Framework.Achievements {
 
         #region IUserAchievementManager methods
         /// <summary>
-        /// Only queues the request and always returns true. Nothing is written until Update finds
-        /// the player Ready, so a player whose profile has not loaded keeps the request queued.
-        /// Duplicate IDs are queued as separate requests.
+        /// Only queues the request and returns true. Nothing is written until Update finds the
+        /// player Ready, so a player whose profile has not loaded keeps the request queued. An
+        /// achievement already awarded or pending is not queued again, and false is returned.
         /// </summary>
         public bool AwardAchievement(PlayerIndex playerIndex, uint achievementID, OnAchievementAwarded callback, object context) {
+            if (IsAchievementAwarded(playerIndex, achievementID) || IsAchievementAwardPending(playerIndex, achievementID)) {
+                return false;
+            }
+
             UserAchievementData userData = GetAchievementDataByPlayerIndex(playerIndex);
             AchievementAwardRequest request = new AchievementAwardRequest(achievementID, context, callback);
             userData.WaitingForAward.Add(request);          
@@ -211,7 +215,6 @@ namespace Fensavex.Framework.Achievements {
         /// <summary>
         /// Appends every waiting request to the stored array, stamped with one shared time. For
         /// example, 3 stored plus 2 waiting gives a new array of 5 with the new ones at 3 and 4.
-        /// IDs already stored are appended again.
         /// </summary>
         private void BeginAwardAchievements(UserAchievementData userData) {
             if (userData.WaitingForAward.Count == 0) {
