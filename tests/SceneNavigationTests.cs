@@ -143,12 +143,17 @@ namespace Fensavex.Tests
         }
 
         [Fact]
-        public void AStayVisibleSceneKeepsTheOneBelowDrawnOnlyTheTopTakesInputAndBackByIdDiscardsBoth()
+        public void ANavButtonWithStayVisibleKeepsItsSceneDrawnUnderTheOneItOpensOnlyTheTopTakesInputAndBackByIdDiscardsBoth()
         {
             UIScene main = _scenes.GetActiveScene();
             UIScene below = SceneSteps.Open(_game, "nav_a.xml", false);
-            UIScene top = SceneSteps.Open(_game, "nav_b.xml", true);
+            // Its OK button's NavButtonBehavior carries StayVisible from the scene file.
+            SceneSteps.Key(_game, InputActionID.ActionKeyEnter);
+            Assert.True(_game.RunUntil(() => _scenes.GetActiveScene() != below && SceneSteps.Idle(_scenes)));
+            UIScene top = _scenes.GetActiveScene();
+            Assert.Equal("NavB", top.Name);
             Assert.True(below.Renderable);
+            Assert.True(below.FindChildByName("Title").IsRegistered);
             Assert.False(below.Focused);
 
             List<ButtonPressedArgs> pressed = new List<ButtonPressedArgs>();
