@@ -99,6 +99,27 @@ namespace Fensavex.Framework.UI.Elements
             _videoPlayer.Stop();
         }
 
+        /// <summary>
+        /// Scene files set properties by name through here.
+        /// </summary>
+        public override void SetProperty(string propName, object propValue)
+        {
+            switch (propName)
+            {
+                case "VideoSource":
+                    VideoSource = (string)propValue;
+                    break;
+
+                case "StartOnLoad":
+                    StartOnLoad = (bool)propValue;
+                    break;
+
+                default:
+                    base.SetProperty(propName, propValue);
+                    break;
+            }
+        }
+
         #region Torque Overloads
         /// <summary>
         /// Nothing is drawn unless the video is playing, so a paused video shows no frame. The
