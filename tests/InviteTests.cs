@@ -89,6 +89,32 @@ namespace Fensavex.Tests
         }
 
         [Fact]
+        public void AJoinForAnInviteReplacedWhileInFlightLeavesTheSessionItJoined()
+        {
+            using (NetworkTestHelper net = Helper())
+            {
+                List<SignedInGamer> gamers = net.SignedIn();
+                NetworkSession invited = NetworkSession.SimulateRemoteSession(NetworkSessionType.PlayerMatch, "Inviter", 4, null);
+                try
+                {
+                    NetworkSession.SimulateInviteAccepted(gamers[0], invited);
+                    net.MatchMaking.JoinInvited(net.MatchMaking.Invite.ContextID, gamers);
+                    // Accepted again while the join is in flight: a new invite context replaces it.
+                    NetworkSession.SimulateInviteAccepted(gamers[0], invited);
+
+                    net.WaitFor(MatchMakingEvent.NetworkSessionJoin);
+                    Assert.True(invited.IsDisposed);
+                    Assert.False(net.MatchMaking.IsSessionActive);
+                    Assert.True(_game.RunUntil(() => net.MatchMaking.Invite == null, 120));
+                }
+                finally
+                {
+                    invited.Dispose();
+                }
+            }
+        }
+
+        [Fact]
         public void InviteToASessionThatCannotBeJoinedReportsErrorAndEnds()
         {
             using (NetworkTestHelper net = Helper())

@@ -84,11 +84,11 @@ namespace Fensavex.Framework.GameLogic
                 DateTime end = DateTime.Now;
                 TimeSpan span = end - start;
 
-                // If the root object is not an IFensavexGame this is null, yet GameCreated still
-                // reports true.
+                // If the root object is not an IFensavexGame this is null and GameCreated reports
+                // false.
                 _game = scheme.RootObject as IFensavexGame;
 
-                SendResponse(GameHolderEvent.GameCreated, true);
+                SendResponse(GameHolderEvent.GameCreated, _game != null);
             }
         }
 

@@ -22,6 +22,11 @@ namespace Fensavex.Framework.Networking
         /// throw InvalidOperationException when it is set, so only one operation runs at a time.
         /// </summary>
         private IAsyncResult _liveResult;
+        /// <summary>
+        /// Held while a Begin call's result is stored in _liveResult and while a callback reads
+        /// it, since an operation may complete on its worker thread before its Begin call returns.
+        /// </summary>
+        private object _liveResultLock = new object();
         private bool _allowHostMigration;
         private bool _allowJoinInProgress;
         private object _dataRules;
@@ -108,7 +113,10 @@ namespace Fensavex.Framework.Networking
             _allowJoinInProgress = allowJoingInProgress;
             _dataRules = dataRules;
             
-            _liveResult = NetworkSession.BeginCreate(sessionType, localPlayerIndices, maxPlayers, privateSlots, properties, new AsyncCallback(CreateCallBack), null);  
+            lock (_liveResultLock)
+            {
+                _liveResult = NetworkSession.BeginCreate(sessionType, localPlayerIndices, maxPlayers, privateSlots, properties, new AsyncCallback(CreateCallBack), null);
+            }
         }
 
         /// <summary>
@@ -122,28 +130,31 @@ namespace Fensavex.Framework.Networking
             
             // A null or unfinished _liveResult, for example after a cancel, is treated as a failed
             // create.
-            if (_liveResult != null && _liveResult.IsCompleted)
+            lock (_liveResultLock)
             {
-                _currentNetworkSession = null;
-
-                try
+                if (_liveResult != null && _liveResult.IsCompleted)
                 {
-                    _currentNetworkSession = NetworkSession.EndCreate(result);
+                    _currentNetworkSession = null;
+
+                    try
+                    {
+                        _currentNetworkSession = NetworkSession.EndCreate(result);
+                    }
+                    catch
+                    {
+                        creationResult = NetworkSessionCreateResultArgs.CreateResults.CreateResultError;
+                    }
+
+                    if (_currentNetworkSession != null)
+                    {
+                        _currentNetworkSession.AllowHostMigration = _allowHostMigration;
+                        _currentNetworkSession.AllowJoinInProgress = _allowJoinInProgress;
+                    }
                 }
-                catch
+                else
                 {
                     creationResult = NetworkSessionCreateResultArgs.CreateResults.CreateResultError;
                 }
-                
-                if (_currentNetworkSession != null)
-                {
-                    _currentNetworkSession.AllowHostMigration = _allowHostMigration;
-                    _currentNetworkSession.AllowJoinInProgress = _allowJoinInProgress;
-                }
-            }
-            else
-            {
-                creationResult = NetworkSessionCreateResultArgs.CreateResults.CreateResultError;
             }
 
             NetworkSessionCreateResultArgs createResult = new NetworkSessionCreateResultArgs(creationResult);
@@ -204,27 +215,33 @@ namespace Fensavex.Framework.Networking
                 properties = helper.FillSessionProperties(dataRules);
             }
 
-            _liveResult = NetworkSession.BeginFind(sessionType, localPlayer, properties, new AsyncCallback(SearchCallBack), null);
+            lock (_liveResultLock)
+            {
+                _liveResult = NetworkSession.BeginFind(sessionType, localPlayer, properties, new AsyncCallback(SearchCallBack), null);
+            }
         }
 
         private void SearchCallBack(IAsyncResult result)
         {
             NetworkSessionSearchResultArgs.SearchResults searchResult = NetworkSessionSearchResultArgs.SearchResults.SearchResultOK;
             AvailableNetworkSessionCollection sessions = null;
-            if (_liveResult != null && _liveResult.IsCompleted)
+            lock (_liveResultLock)
             {
-                try
+                if (_liveResult != null && _liveResult.IsCompleted)
                 {
-                    sessions = NetworkSession.EndFind(result);
+                    try
+                    {
+                        sessions = NetworkSession.EndFind(result);
+                    }
+                    catch
+                    {
+                        searchResult = NetworkSessionSearchResultArgs.SearchResults.SearchResultError;
+                    }
                 }
-                catch
+                else
                 {
                     searchResult = NetworkSessionSearchResultArgs.SearchResults.SearchResultError;
                 }
-            }
-            else
-            {
-                searchResult = NetworkSessionSearchResultArgs.SearchResults.SearchResultError;
             }
 
             // Stored even on error, as null, so AvailableSessions never exposes a stale
@@ -244,7 +261,10 @@ namespace Fensavex.Framework.Networking
         {
             if (_liveResult != null) { throw new InvalidOperationException(); }
 
-            _liveResult = NetworkSession.BeginJoin(networkSession, new AsyncCallback(JoinSessionCallBack), null);
+            lock (_liveResultLock)
+            {
+                _liveResult = NetworkSession.BeginJoin(networkSession, new AsyncCallback(JoinSessionCallBack), null);
+            }
         }
 
         /// <summary>
@@ -255,21 +275,24 @@ namespace Fensavex.Framework.Networking
         {
             NetworkSessionJoinResultArgs.JoinResults joinResult = NetworkSessionJoinResultArgs.JoinResults.JoinResultOK;
 
-            if (_liveResult != null && _liveResult.IsCompleted)
+            lock (_liveResultLock)
             {
-                try
+                if (_liveResult != null && _liveResult.IsCompleted)
                 {
-                    _currentNetworkSession = NetworkSession.EndJoin(result);
+                    try
+                    {
+                        _currentNetworkSession = NetworkSession.EndJoin(result);
+                    }
+                    catch
+                    {
+                        _currentNetworkSession = null;
+                        joinResult = NetworkSessionJoinResultArgs.JoinResults.JoinResultError;
+                    }
                 }
-                catch
+                else
                 {
-                    _currentNetworkSession = null;
                     joinResult = NetworkSessionJoinResultArgs.JoinResults.JoinResultError;
                 }
-            }
-            else
-            {
-                joinResult = NetworkSessionJoinResultArgs.JoinResults.JoinResultError;
             }
 
             NetworkSessionJoinResultArgs args = new NetworkSessionJoinResultArgs(joinResult);
@@ -328,7 +351,10 @@ namespace Fensavex.Framework.Networking
                     {
                         LeaveSession();
                     }
-                    _liveResult = NetworkSession.BeginJoinInvited(localGamers, new AsyncCallback(JoinInvitedCallBack), contextID);
+                    lock (_liveResultLock)
+                    {
+                        _liveResult = NetworkSession.BeginJoinInvited(localGamers, new AsyncCallback(JoinInvitedCallBack), contextID);
+                    }
                 }
             }
         }
@@ -341,9 +367,9 @@ namespace Fensavex.Framework.Networking
         {
             uint contextID = (uint)result.AsyncState;
 
-            if (_inviteContext != null)
+            lock (_liveResultLock)
             {
-                if (_inviteContext.ContextID == contextID)
+                if (_inviteContext != null && _inviteContext.ContextID == contextID)
                 {
                     try
                     {
@@ -353,6 +379,16 @@ namespace Fensavex.Framework.Networking
                     {
                         _currentNetworkSession = null;
                     }
+                }
+                else
+                {
+                    // The invite was replaced or dropped meanwhile: the session joined for it is
+                    // left.
+                    try
+                    {
+                        NetworkSession.EndJoinInvited(result).Dispose();
+                    }
+                    catch {}
                 }
             }
 
@@ -373,8 +409,11 @@ namespace Fensavex.Framework.Networking
             _availableNetworkSessions = null;
 
             // The invite flow ends here whatever the outcome; a later JoinInvited with the same ID
-            // does nothing.
-            _inviteContext = null;
+            // does nothing. A newer invite that replaced it is kept.
+            if (_inviteContext != null && _inviteContext.ContextID == contextID)
+            {
+                _inviteContext = null;
+            }
         }
         
         #endregion

@@ -201,6 +201,24 @@ namespace Fensavex.Framework.Sound
             _waveBank = new WaveBank(_audioEngine, _waveBankPath);
         }
 
+        /// <summary>
+        /// Releases the current music, the banks and the engine that Load created.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && _audioEngine != null)
+            {
+                if (_currentMusic != null)
+                {
+                    ReleaseCue(_currentMusic.Cue);
+                }
+                _soundBank.Dispose();
+                _waveBank.Dispose();
+                _audioEngine.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         #region ISoundService Members
         /// <summary>
         /// Plays sound in 2D space

@@ -281,6 +281,10 @@ namespace Fensavex.Framework.Networking.Synchronization
             if (_matchMaking.IsSessionActive)
             {
                 _gamersLeft = false;
+                for (int i = 0; i < _players.Count; i++)
+                {
+                    _syncHelper.ReleaseSyncPattern( _players[i].Player );
+                }
                 _players.Clear();
                 _status = PeerState.Synching;
 
