@@ -39,10 +39,10 @@ namespace Fensavex.Tests
             _log.Add(context + " " + state + " " + frameName);
         }
 
-        private static AnimTarget LoadTarget(string timelineName)
+        private static AnimTarget LoadTarget(string timelineName, string file = BankFile)
         {
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml("<Target type='Fensavex.Tests.AnimTarget, Fensavex.Tests'><Timeline path='" + BankFile +
+            doc.LoadXml("<Target type='Fensavex.Tests.AnimTarget, Fensavex.Tests'><Timeline path='" + file +
                 "' timelineName='" + timelineName + "'/></Target>");
             return (AnimTarget)new GenericNodeLoader().LoadNode(null, doc.DocumentElement, new NodeLoadingContext());
         }
@@ -111,6 +111,15 @@ namespace Fensavex.Tests
         }
 
         [Fact]
+        public void TimelineFileWithoutXmlDeclarationLoads()
+        {
+            AnimTarget target = LoadTarget("Plain", "data\\animation\\plainbank.xml");
+            _game.Service<IAnimationBank>().UnregisterAnimation(target.Timeline);
+
+            Assert.Equal("End", Assert.Single(target.Timeline.Frames).Name);
+        }
+
+        [Fact]
         public void GotoFrameJumpsAndStopFrameEndsPlayback()
         {
             AnimationTimeline timeline = Build("A:0:Regular", "B:4:Goto:12", "C:8:Regular", "D:12:Stop");
@@ -126,7 +135,23 @@ namespace Fensavex.Tests
 
             AnimPlayer.PlayAnimation(0f, timeline, "NoSuchFrame", Record, "t");
             Assert.Equal("t Finished ", _log[1]);
+
+            // Playing from the Goto frame itself jumps as well.
+            AnimPlayer.PlayAnimation(0f, timeline, "B", Record, "t");
+            AnimPlayer.Update(0f, timeline, target);
+            AnimPlayer.Update(1f, timeline, target);
+            Assert.Equal("t Finished D", _log[2]);
             Assert.Throws<InvalidOperationException>(() => new AnimationBuilder().AddProperty("X", 1f, AnimInterpolationType.Linear));
+        }
+
+        [Fact]
+        public void NearestFrameIsTheLastOneAtOrBeforeTheNumber()
+        {
+            AnimationTimeline timeline = Build("A:0:Regular", "B:4:Regular", "C:8:Stop");
+
+            Assert.Equal(1, timeline.FindFrameIndexByNearestFrameNumber(5));
+            Assert.Equal(2, timeline.FindFrameIndexByNearestFrameNumber(8));
+            Assert.Equal(-1, timeline.FindFrameIndexByNearestFrameNumber(-1));
         }
 
         [Fact]
@@ -147,7 +172,7 @@ namespace Fensavex.Tests
         }
 
         [Fact]
-        public void FastForwardToEndPassesFramesOfEveryType()
+        public void FastForwardToEndPassesFramesOfEveryTypeAndStopsOnGotoLoops()
         {
             AnimationTimeline timeline = Build("A:0:Regular", "N:4:None", "S:8:Stop");
             timeline.PlayAnimation(0f, "A", Record, "t");
@@ -155,6 +180,11 @@ namespace Fensavex.Tests
             Assert.True(Task.Run(() => timeline.FastForwardToEnd()).Wait(TimeSpan.FromSeconds(5)));
             timeline.Update(_game.Service<IGameTimeService>().GetCurrentGameTimeFloat() + 1f);
             Assert.Equal(new[] { "t Finished S" }, _log);
+
+            // A forward Goto, then a loop that never comes back to its target.
+            AnimationTimeline loop = Build("A:0:Regular", "G:4:Goto:8", "B:8:Regular", "C:12:Regular", "L:16:Goto:12");
+            loop.PlayAnimation(0f, "A", Record, "loop");
+            Assert.True(Task.Run(() => loop.FastForwardToEnd()).Wait(TimeSpan.FromSeconds(5)));
         }
 
         [Fact]

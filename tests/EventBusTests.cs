@@ -80,6 +80,26 @@ namespace Fensavex.Tests
         }
 
         [Fact]
+        public void SubscribingAgainRightAfterUnsubscribeAllKeepsTheNewSubscription()
+        {
+            IEventService events = _game.Service<IEventService>();
+            EventID id = BaseEventIDs.ErrorInvalidEventID;
+            int calls = 0;
+            events.Subscribe(id, this, (e, s, a) => calls++);
+            _game.Game.RunOneFrame();
+
+            events.UnsubscribeAll(this);
+            events.Subscribe(id, this, (e, s, a) => calls++);
+            _game.Game.RunOneFrame();
+            events.PostEvent(id, this, null);
+            _game.Game.RunOneFrame();
+            events.UnsubscribeAll(this);
+            _game.Game.RunOneFrame();
+
+            Assert.Equal(1, calls);
+        }
+
+        [Fact]
         public void UnsubscribedOwnersAndRemovedEventsGetNothingAndCallbackPostsWaitForTheNextUpdate()
         {
             IEventService events = _game.Service<IEventService>();

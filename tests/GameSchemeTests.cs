@@ -124,7 +124,8 @@ namespace Fensavex.Tests
         [Fact]
         public void SchemeFileBuildsGameAndStateMachineThatMovesThroughItsConditions()
         {
-            GameScheme scheme = Load(_game.Service<IFileService>().ReadAsString("data\\rules\\testgame.xml"));
+            string xml = _game.Service<IFileService>().ReadAsString("data\\rules\\testgame.xml");
+            GameScheme scheme = Load(xml);
             SchemeTestGame game = Assert.IsType<SchemeTestGame>(scheme.RootObject);
             SchemeTestLogic logic = Assert.IsType<SchemeTestLogic>(game.GameLogic);
             Assert.Same(logic, scheme.GetVariable("_logic"));
@@ -139,6 +140,9 @@ namespace Fensavex.Tests
 
             Assert.Equal(new[] { "enter Wait<:", "Wait", "Wait", "Wait", "leave Wait>Play:ready", "enter Play<Wait:ready", "Play", "Play" }, logic.Log);
             Assert.Same(game.FSM.GetNode("Play"), game.FSM.ActiveNode);
+
+            // Without its XML declaration the file loads the same root.
+            Assert.IsType<SchemeTestGame>(Load(xml.Substring(xml.IndexOf("?>") + 2)).RootObject);
         }
 
         [Fact]

@@ -138,6 +138,14 @@ namespace Fensavex.Tests
         }
 
         [Fact]
+        public void StickDirectionFollowsTheCurrentValueAndAReleasedStickPointsNowhere()
+        {
+            Assert.Equal(StickDirection.West, StickDirectionHelper.GetDirection(new Vector2(-0.8f, 0.5f), Vector2.Zero));
+            Assert.Equal(StickDirection.North, StickDirectionHelper.GetDirection(new Vector2(0.2f, 0.5f), new Vector2(0.8f, 0)));
+            Assert.Equal(StickDirection.None, StickDirectionHelper.GetDirection(Vector2.Zero, new Vector2(0.8f, 0)));
+        }
+
+        [Fact]
         public void VibrationIsRefusedForPadsThatAreNotConnected()
         {
             IGameInputService input = _game.Service<IGameInputService>();

@@ -99,5 +99,28 @@ namespace Fensavex.Tests
                 random.RemoveChannel(_channel);
             }
         }
+
+        [Fact]
+        public void ShuffleGivesEveryOrderingEquallyOften()
+        {
+            IRandomService random = _game.Service<IRandomService>();
+            random.CreateChannel(_channel);
+            try
+            {
+                int[] counts = new int[6];
+                for (ulong seed = 0; seed < 600; ++seed)
+                {
+                    random.SetRandomSeed(_channel, seed);
+                    ulong[] three = { 0, 1, 2 };
+                    random.Shuffle(_channel, three);
+                    counts[three[0] * 2 + (three[1] < three[2] ? 0UL : 1UL)]++;
+                }
+                Assert.All(counts, count => Assert.InRange(count, 80, 120));
+            }
+            finally
+            {
+                random.RemoveChannel(_channel);
+            }
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using Fensavex.Framework.Achievements;
+using Fensavex.Framework.Animation;
 using Fensavex.Framework.GameLogic;
 using Fensavex.Framework.Networking;
 using Fensavex.Framework.Players;
@@ -105,6 +106,38 @@ namespace Fensavex.Tests
             object[] array = (object[])read[1];
             Assert.Equal(new[] { "x" }, (string[])array[0]);
             Assert.Equal(3, array[1]);
+        }
+
+        /// <summary>Marked with the framework's own attribute, so it is not written.</summary>
+        [Serializable]
+        public class Marked
+        {
+            public int Kept;
+            [Fensavex.Framework.Serialization.NonSerialized]
+            public string Skipped;
+        }
+
+        [Fact]
+        public void EnumsInAnArrayListComeBackAsEnumsAndMarkedFieldsAreNotWritten()
+        {
+            TypeInfoStorage storage = new TypeInfoStorage();
+            storage.LoadRegisteredTypes("<types><type name='System.Collections.ArrayList' formatter='Fensavex.Framework.Serialization.ArrayListFormatter'/>" +
+                "<type name='Fensavex.Framework.Animation.AnimationFrameType' formatter='Fensavex.Framework.Serialization.SimpleTypesFormatter'/>" +
+                "<type name='System.Int32' formatter='Fensavex.Framework.Serialization.SimpleTypesFormatter'/>" +
+                "<type name='System.String' formatter='Fensavex.Framework.Serialization.SimpleTypesFormatter'/>" +
+                "<type name='Fensavex.Tests.SerializationTests+Marked, Fensavex.Tests' formatter='Fensavex.Framework.Serialization.ComplexTypeFormatter'/></types>");
+            Serializer serializer = new Serializer(storage.TypeRegistrar);
+            MemoryStream stream = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(stream);
+            serializer.Serialize(new ArrayList { AnimationFrameType.Stop }, writer);
+            serializer.Serialize(new Marked { Kept = 5, Skipped = "no" }, writer);
+            stream.Position = 0;
+            object[] read = serializer.Deserialize(new BinaryReader(stream));
+
+            Assert.Equal(AnimationFrameType.Stop, ((ArrayList)read[0])[0]);
+            Marked marked = (Marked)read[1];
+            Assert.Equal(5, marked.Kept);
+            Assert.Null(marked.Skipped);
         }
 
         [Fact]

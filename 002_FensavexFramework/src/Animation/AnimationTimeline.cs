@@ -305,9 +305,9 @@ namespace Fensavex.Framework.Animation
             if (Frames != null)
             {
                 FindFrameByNearestNumberCondition condition = new FindFrameByNearestNumberCondition(frameNumber);
-                // Returns the first frame whose number is at most frameNumber, which is the
-                // nearest only when frames are in descending order.
-                return ArrayHelper.FindIndex(Frames, condition.Predicate);
+                // Frames ascend, so the last frame whose number is at most frameNumber is the
+                // nearest one.
+                return Array.FindLastIndex(Frames, condition.Predicate);
             }
 
             return -1;
@@ -324,7 +324,7 @@ namespace Fensavex.Framework.Animation
             bool jumpOccurred = _runningAnimation != null && Frames != null;
             if (jumpOccurred)
             {
-                int gotoIndex = -1;
+                bool[] gotoTargets = new bool[Frames.Length];
                 // Walks forward from the current frame, following Goto frames, to find the frame
                 // the animation would stop on.
                 int lastPlayedFrame = _runningAnimation.LastPlayedFrame;              
@@ -342,17 +342,14 @@ namespace Fensavex.Framework.Animation
                     if (Frames[lastPlayedFrame].FrameType == AnimationFrameType.Goto)
                     {
                         lastPlayedFrame = FindFrameIndex(Frames[lastPlayedFrame].GotoFrame);
-                        // Seeing the first Goto target a second time means the jumps form a loop
-                        // with no Stop, so the walk ends without restarting playback.
-                        if (lastPlayedFrame == gotoIndex)
+                        // A missing target, or any Goto target seen a second time, which means the
+                        // jumps form a loop with no Stop, ends the walk without restarting playback.
+                        if (lastPlayedFrame < 0 || gotoTargets[lastPlayedFrame])
                         {
                             break;
                         }
 
-                        if (gotoIndex < 0)
-                        {
-                            gotoIndex = lastPlayedFrame;
-                        }
+                        gotoTargets[lastPlayedFrame] = true;
                     }
                     // Restarts playback at the Stop frame at the current game time, so the next
                     // Update reports Finished at once.
@@ -462,10 +459,11 @@ namespace Fensavex.Framework.Animation
                     // A missing Goto target gives -1, which makes PlayAnimation throw
                     // ArgumentOutOfRangeException.
                     int gotoFrame = FindFrameIndex(Frames[evaluatedFrame].GotoFrame);
-                    // Replaces the running context, so LastPlayedFrame is not advanced on the old
-                    // one.
+                    // Replaces the running context, so LastPlayedFrame is advanced on neither the
+                    // old nor the new one, also when the Goto is the start frame.
                     PlayAnimation(currentTime, gotoFrame, _runningAnimation.StateCallback, _runningAnimation.StateCallbackContext);
 
+                    evaluateStart = false;
                     stopAnimation = true;
                 }
                 else if (AnimationFrameType.Trigger == Frames[evaluatedFrame].FrameType)
@@ -496,8 +494,8 @@ namespace Fensavex.Framework.Animation
                 }
             }
 
-            // While evaluating the start frame, a stop is not reported, so Update does not touch
-            // LastPlayedFrame through this path.
+            // Each branch that ends or replaces the running animation clears evaluateStart, so a
+            // stop is reported and Update does not touch LastPlayedFrame.
             return stopAnimation && !evaluateStart;
         }
         
@@ -719,8 +717,7 @@ namespace Fensavex.Framework.Animation
             /// <returns></returns>
             public bool Predicate(KeyFrame frame)
             {
-                // Matches any frame at or below the number, so with ascending frames this is
-                // simply the first frame when it qualifies.
+                // Matches any frame at or below the number; the search takes the last match.
                 return frame.FrameNumber <= _number;
             }
         }

@@ -60,8 +60,8 @@ namespace Fensavex.Framework.Animation
             context[path_key] = xmlDoc;
           }
           
-          // now find the timeline node among the children of the file
-          node = FindNodeByID(xmlDoc.ChildNodes[1].ChildNodes, node.Attributes[_TimelineName].Value);
+          // now find the timeline node among the children of the file's root element
+          node = FindNodeByID(xmlDoc.DocumentElement.ChildNodes, node.Attributes[_TimelineName].Value);
           // Only timelines freshly loaded from a file are registered; cloned ones are already in
           // the bank.
           needRegister = true;

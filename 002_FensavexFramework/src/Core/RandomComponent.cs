@@ -227,14 +227,14 @@ namespace Fensavex.Framework.Core
 			ulong index;
 			ulong numElements = (ulong)elements.Length - 1;
 			
-			// Both passes stop before the last index, so the final element moves only when another
-			// index picks it as a swap target. The swap target is drawn from the whole array.
+			// Each index swaps with one drawn from itself to the end, so every ordering is equally
+			// likely; the last index could only swap with itself and is skipped.
 			for (ulong i = 0; i < numElements; i++)
 			{
 				if (i % 2 != 0)
 				{
 					temp = elements[i];
-					index = Random(id, numElements + 1);
+					index = RandomRange(id, i, numElements + 1);
 					elements[i] = elements[index];
 					elements[index] = temp;
 				}
@@ -246,7 +246,7 @@ namespace Fensavex.Framework.Core
 				if (i % 2 != 1)
 				{
 					temp = elements[i];
-					index = Random(id, numElements + 1);
+					index = RandomRange(id, i, numElements + 1);
 					elements[i] = elements[index];
 					elements[index] = temp;
 				}

@@ -144,8 +144,8 @@ namespace Fensavex.Framework.Event
                     int removeListEntryCount = _listenersToRemove.Count;
                     for (int i = 0; i < removeListEntryCount; i++)
                     {
-                        // Removals run after additions in each Update, so subscribing and
-                        // unsubscribing in the same frame leaves the owner unsubscribed.
+                        // Removals run before additions in each Update; an unsubscribe also drops
+                        // the owner's subscriptions still queued, so the later call wins.
                         EventSubscribeUnsubscribeItem entry = _listenersToRemove[i];
 
                         // This is a lot cleaner now, just remove from the event its entry.
@@ -229,8 +229,8 @@ namespace Fensavex.Framework.Event
         /// </summary>
         public override void Update(GameTime gameTime)
         {
-            AddNewListeners();
             RemoveListeners();
+            AddNewListeners();
             ProcessEvent();
 
             base.Update(gameTime);
@@ -249,6 +249,13 @@ namespace Fensavex.Framework.Event
 
         public Boolean Unsubscribe(EventID eventID, Object owner)
         {
+            lock (_listenersToAdd)
+            {
+                _listenersToAdd.RemoveAll(delegate(EventSubscribeUnsubscribeItem item)
+                {
+                    return item.Owner == owner && (eventID == null || eventID.Equals(item.ID));
+                });
+            }
             lock (_listenersToRemove)
             {
                 _listenersToRemove.Add(new EventSubscribeUnsubscribeItem(eventID, owner));
@@ -258,6 +265,13 @@ namespace Fensavex.Framework.Event
 
         public Boolean UnsubscribeAll(Object owner)
         {
+            lock (_listenersToAdd)
+            {
+                _listenersToAdd.RemoveAll(delegate(EventSubscribeUnsubscribeItem item)
+                {
+                    return item.Owner == owner;
+                });
+            }
             lock (_listenersToRemove)
             {
                 _listenersToRemove.Add(new EventSubscribeUnsubscribeItem(null, owner));

@@ -42,9 +42,7 @@ namespace Fensavex.Framework.FSM
             // With no resolver, external DTDs and entities are not fetched.
             xdoc.XmlResolver = null;
             xdoc.LoadXml(xml);
-            // ChildNodes[1] assumes that an XML declaration comes first and the root element
-            // second; with no declaration this picks the wrong node or throws.
-            return LoadObjectFromNode(xdoc.ChildNodes[1], null);
+            return LoadObjectFromNode(xdoc.DocumentElement, null);
         }
 
         public object LoadObjectFromNode(XmlNode node, object parent)

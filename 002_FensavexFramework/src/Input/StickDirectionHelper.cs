@@ -4,8 +4,7 @@ using Microsoft.Xna.Framework;
 namespace Fensavex.Framework.Input
 {
     /// <summary>
-    /// Encapsulates methods for helping to calculate stricks (both, right and left) direction
-    /// in relationship to the stick's status before.
+    /// Encapsulates methods for helping to calculate stricks (both, right and left) direction.
     /// </summary>
     public class StickDirectionHelper
     {
@@ -23,11 +22,9 @@ namespace Fensavex.Framework.Input
         {
             StickDirection stickDirection = StickDirection.None;
 
-            /// since we detect stick stabilization, we need to take into consideration also its
-            /// previous position in case we have a stick that does not reteun to (0,0) when released.
-            /// This is an excellant way to check for this condition because there is no stationary position
-            /// at what which the time interval between the two states will occure.
-            bool directionAvailable = (currentValue.X != 0 || currentValue.Y != 0 || prevValue.X != 0 || prevValue.Y != 0);
+            /// only the current position points somewhere; a stick released to (0,0) points nowhere,
+            /// whatever its previous position was.
+            bool directionAvailable = (currentValue.X != 0 || currentValue.Y != 0);
             if (directionAvailable)
             {
                 /// Power comparison mechanism helps to detect the highest power factor between the two

@@ -51,6 +51,12 @@ namespace Fensavex.Framework.Serialization
                     int typeID = reader.ReadInt32();
                     SerializableTypeEntry typeEntry = TypeRegistrar.FindSerializableTypeByID(typeID);
                     item = typeEntry.Formatter.ReadObjectData(reader);
+                    // An enum formatter returns the underlying value, which is turned back into
+                    // the enum type here, as ArrayFormatter does.
+                    if (typeEntry.Type.IsEnum)
+                    {
+                        item = Enum.ToObject(typeEntry.Type, item);
+                    }
                 }
                 arrayList.Add(item);
             }

@@ -64,9 +64,9 @@ namespace Fensavex.Framework.Serialization  {
         }
 
         private bool IsFieldSerializable(FieldInfo fieldInfo) {
-            // The inherit argument is ignored for fields, so only attributes on the field itself
-            // count.
-            object[] attrArray = fieldInfo.GetCustomAttributes(typeof(System.NonSerializedAttribute), true);
+            // The framework's own marker is looked for. The inherit argument is ignored for fields,
+            // so only attributes on the field itself count.
+            object[] attrArray = fieldInfo.GetCustomAttributes(typeof(NonSerializedAttribute), true);
             return attrArray == null || attrArray.Length == 0;
         }
 
