@@ -13,7 +13,7 @@ namespace Fensavex.Tests
 {
     /// <summary>
     /// The buttons of the program's own scenes: the main menu (Help opens help.xml, Exit) and the
-    /// help scene (Back).
+    /// help scene (Back); a tooltip button inside a panel of data/ui/testscenes/controls.xml.
     /// </summary>
     [Collection("Game")]
     public class ButtonTests : IDisposable
@@ -94,6 +94,15 @@ namespace Fensavex.Tests
 
             // The navigation flags were left clear: a later request is still served.
             SceneSteps.Open(_game, "nav_b.xml", false);
+        }
+
+        [Fact]
+        public void ATooltipButtonInsideAPanelShowsItsTooltipInItsScene()
+        {
+            UIScene scene = SceneSteps.Open(_game, "controls.xml", false);
+            SceneSteps.Key(_game, InputActionID.ActionKeyUp);
+            Assert.True(((UIControl)scene.FindChildByName("Panel\\Inner")).Focused);
+            Assert.Equal(Localized("MainMenu_Exit_Tooltip"), scene.FindChildByName("Panel\\Caption").Text);
         }
     }
 }

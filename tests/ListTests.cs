@@ -6,6 +6,7 @@ using Fensavex.Framework.Event;
 using Fensavex.Framework.Input;
 using Fensavex.Framework.UI;
 using Fensavex.Framework.UI.Base;
+using Fensavex.Framework.UI.Behaviors;
 using Fensavex.Framework.UI.Elements;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -123,6 +124,21 @@ namespace Fensavex.Tests
             _list.CurrentSelection = 1;
             _game.RunFrames(2);
             Assert.Equal(new Vector2(50f, 0f), _list.FindChildByName("Scroller").Position);
+        }
+
+        [Fact]
+        public void ClearingTheDataOfAReversedListLeavesItsItemsToSelectAndTheScrollerOnItsFirstFrame()
+        {
+            ((ListBehavior)_list.GetComponentByType(typeof(ListBehavior))).Reverse = true;
+            _list.CurrentSelection = 9;
+            _list.SetDataSource(null);
+            _game.RunFrames(2);
+            Assert.Equal(0, _list.CurrentSelection);
+            Assert.Equal(Vector2.Zero, _list.FindChildByName("Scroller").Position);
+
+            SceneSteps.Key(_game, InputActionID.ActionKeyDown);
+            Assert.Equal(1, _list.CurrentSelection);
+            Assert.True(Item(1).Focused);
         }
 
         [Fact]

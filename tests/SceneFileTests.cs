@@ -78,7 +78,7 @@ namespace Fensavex.Tests
                 List<ulong> handles = new List<ulong>();
                 CollectHandles(scene, handles);
                 CollectHandles(again, handles);
-                Assert.Equal(12, handles.Count);
+                Assert.Equal(14, handles.Count);
                 Assert.DoesNotContain(SceneConstant.InvalidSceneHandle, handles);
                 Assert.Equal(handles.Count, new HashSet<ulong>(handles).Count);
             }

@@ -189,6 +189,31 @@ namespace Fensavex.Tests
         }
 
         [Fact]
+        public void ClearAllDuringALoadDropsTheSceneBeingLoaded()
+        {
+            int loaded = 0;
+            GameServices<IEventService>.GetService().Subscribe(UILibEvents.Scene_LoadReady, this,
+                delegate(EventID id, object sender, EventComponentArgs args) { loaded++; });
+            _game.Game.RunOneFrame();
+            string startPath = _game.Service<IConfigurationService>().GetString("StartupNavigationPath");
+            try
+            {
+                _scenes.NavigateForward(SceneSteps.Folder + "nav_a.xml", false, null);
+                _scenes.ClearAll();
+                Assert.True(_game.RunUntil(() => loaded == 1));
+                _game.RunFrames(2);
+                Assert.Equal(0, _scenes.GetSceneCount());
+                Assert.Null(_scenes.GetActiveScene());
+            }
+            finally
+            {
+                _scenes.ClearAll();
+                _scenes.NavigateForward(startPath, false, null);
+                Assert.True(_game.RunUntil(() => _scenes.GetSceneCount() == 1 && SceneSteps.Idle(_scenes)));
+            }
+        }
+
+        [Fact]
         public void BackRequestWithArgumentsOfAnotherKindGoesBackOneScene()
         {
             UIScene main = _scenes.GetActiveScene();

@@ -159,5 +159,27 @@ namespace Fensavex.Tests
             Assert.Equal(10f, IndicatorX("Bar\\Fill"));
             Assert.Equal("50 of 200", _scene.FindChildByName("Bar\\Legend").Text);
         }
+
+        /// <summary>
+        /// A screen's slider that handles the up key itself, in an override without attributes.
+        /// </summary>
+        private class UpKeySlider : SliderBehavior
+        {
+            public int Ups;
+
+            protected override bool OnButtonUp(EventID eventID, EventComponentArgs args)
+            {
+                Ups++;
+                return true;
+            }
+        }
+
+        [Fact]
+        public void AnOverridingHandlerGetsTheEventsOfTheHandlerItOverrides()
+        {
+            UpKeySlider slider = new UpKeySlider();
+            Assert.True(slider.ProcessEvent(InputEvent.Keyboard_ButtonPressed, new InputDeviceEventArgs(PlayerIndex.One, InputActionID.KB_Up)));
+            Assert.Equal(1, slider.Ups);
+        }
     }
 }

@@ -127,6 +127,33 @@ namespace Fensavex.Tests
         }
 
         [Fact]
+        public void ALabelScaledUpDrawsItsTextAtThatScaleAlignedInItsScaledBounds()
+        {
+            try
+            {
+                UIScene scene = SceneSteps.Open(_game, TextFile, false);
+                scene.FindChildByName("Left").Scale = new Vector2(2f, 2f);
+                _game.RunFrames(2);
+                // The box grows to 320 by 64 around (200, 80): characters 16 apart from its top
+                // left, each texel 2 by 2.
+                List<Point> texels = new List<Point>();
+                for (int y = 48; y < 50; ++y)
+                {
+                    for (int x = 40; x < 104; x += 16)
+                    {
+                        texels.Add(new Point(x, y));
+                        texels.Add(new Point(x + 1, y));
+                    }
+                }
+                Assert.Equal(texels, Lit(Draw(), new Rectangle(0, 40, 300, 60), Color.White));
+            }
+            finally
+            {
+                SceneSteps.BackToMainMenu(_game);
+            }
+        }
+
+        [Fact]
         public void OverflowingTextStartsAtTheLeftAndIsClippedToTheBounds()
         {
             try

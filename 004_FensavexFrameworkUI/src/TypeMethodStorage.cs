@@ -46,9 +46,9 @@ namespace Fensavex.Framework.UI
                 for (int i = 0; i < methods.Length; i++)
                 {
                     MethodInfo method = methods[i];
-                    // Inherit is false, so only attributes declared directly on this method
-                    // override are found.
-                    var attributes = method.GetCustomAttributes(BaseAttributeType, false);
+                    // Inherit is true, so an override without attributes keeps those of the
+                    // method it overrides.
+                    var attributes = method.GetCustomAttributes(BaseAttributeType, true);
                     if (attributes != null && attributes.Length > 0)
                     {
                         MethodInfoItem info = new MethodInfoItem();

@@ -43,13 +43,17 @@ namespace Fensavex.Framework.UI.Behaviors
                     // If either service is not registered, the tooltip is silently left unchanged.
                     if (sceneManager != null && localization != null)
                     {
-                        // Assumes the owner is a UIContainer whose parent is the UIScene that
-                        // holds the tooltip control; any other layout gives a null here.
+                        // The scene that holds the tooltip control is the nearest UIScene up the
+                        // owner's parents, however deeply the button sits in panels.
                         UIContainer container = Owner as UIContainer;
-                        UIScene settingsSceneDef = container.Parent as UIScene;
+                        while (container != null && !(container is UIScene))
+                        {
+                            container = container.Parent;
+                        }
+                        UIScene settingsSceneDef = container as UIScene;
                         // TooltipPath names a control in the same scene, and that control has to
                         // be a UIContainer to receive the text.
-                        UIContainer child = settingsSceneDef.FindChildByName(TooltipPath) as UIContainer;
+                        UIContainer child = (settingsSceneDef != null) ? settingsSceneDef.FindChildByName(TooltipPath) as UIContainer : null;
                         if (child != null)
                         {
                             // TooltipID is a localization key, not display text.

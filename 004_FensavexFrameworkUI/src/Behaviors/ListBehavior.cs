@@ -85,6 +85,9 @@ namespace Fensavex.Framework.UI.Behaviors
     public void OnItemNamesChanged(string[] newItemNames)
     {
         _visualItems = newItemNames;
+        // The window was sized for the old names, so it is rebuilt from the selection.
+        _selectionContext.WindowIndexStart = -1;
+        _selectionContext.WindowIndexEnd = -1;
 
         if (Owner != null)
         {
@@ -394,13 +397,13 @@ namespace Fensavex.Framework.UI.Behaviors
     }
     /// <summary>
     /// Resetting the window to -1 after the selection is set forces the next view update to rebuild
-    /// the window from the selection.
+    /// the window from the selection. With no data source the selection starts at the first item.
     /// </summary>
     protected void OnDataSourceChanged()
     {
       if (Owner != null)
       {
-          CurrentSelection = Reverse ? DataSource.Count - 1 : 0;
+          CurrentSelection = (Reverse && DataSource != null) ? DataSource.Count - 1 : 0;
           _selectionContext.WindowIndexStart = -1;
           _selectionContext.WindowIndexEnd = -1;
           UpdateDataView(true);
@@ -584,11 +587,11 @@ namespace Fensavex.Framework.UI.Behaviors
 
     /// <summary>
     /// Gives the selection's place from the first item (0.0) to the last (1.0). For example,
-    /// selection 9 of 10 gives 1.0; a single item gives 0.0.
+    /// selection 9 of 10 gives 1.0; a single item or no data source gives 0.0.
     /// </summary>
     private double SelectionToPercents(int selection)
     {
-      return DataSource.Count > 1 ? (double)selection / (double)(DataSource.Count - 1) : 0.0;
+      return (DataSource != null && DataSource.Count > 1) ? (double)selection / (double)(DataSource.Count - 1) : 0.0;
     }
 
     /// <summary>

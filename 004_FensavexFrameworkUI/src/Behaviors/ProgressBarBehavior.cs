@@ -291,8 +291,8 @@ using Fensavex.Framework.Event;
       
       /// <summary>
       /// The indicator element and each of its direct children are set to the same fraction, so
-      /// several layered timelines move together. A child that is not a UIContainer is passed on as
-      /// null.
+      /// several layered timelines move together. Every child is a UIContainer, since the child list
+      /// holds only those.
       /// </summary>
       protected virtual void UpdateCurrentProgress(long currentProgress, long prevProgress, string controlName)
       {

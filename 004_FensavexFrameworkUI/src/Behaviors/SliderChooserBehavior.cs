@@ -43,7 +43,7 @@ namespace Fensavex.Framework.UI.Behaviors
         #endregion
 
         public Vector4 White = new Vector4(1f);
-        public Vector4 Grey = new Vector4(0.5f, 0.3f, 0.5f, 1f);
+        public Vector4 Grey = new Vector4(0.5f, 0.5f, 0.5f, 1f);
   
         #region Override Protected Methods
 

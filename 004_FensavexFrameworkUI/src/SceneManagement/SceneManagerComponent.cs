@@ -311,7 +311,11 @@ namespace Fensavex.Framework.UI.SceneManagement
 		public UIScene FindSceneByID(UInt64 sceneID)
 		{
 			UIScene scene = null;
-			_sceneCache.TryGetValue(sceneID, out scene);
+			// The async worker adds to the cache under the same lock.
+			lock (this)
+			{
+				_sceneCache.TryGetValue(sceneID, out scene);
+			}
 			return scene;			
 		}		
 				
@@ -351,14 +355,18 @@ namespace Fensavex.Framework.UI.SceneManagement
 		public void ClearAll()
 		{
             _scenes.Clear();
-            foreach (var scene in _sceneCache)
+            lock (this)
             {
-                _sceneLoader.UnloadScene(scene.Value);
+                foreach (var scene in _sceneCache)
+                {
+                    _sceneLoader.UnloadScene(scene.Value);
+                }
+                _sceneCache.Clear();
             }
-            _sceneCache.Clear();
 			_currentScene = _InvalidSceneIndex;
 			_transitionContext = null;
             _contentLoadPending = false;
+            _currentContext = null;
 		}
 			
 		public UIScene GetActiveScene()
@@ -580,7 +588,10 @@ namespace Fensavex.Framework.UI.SceneManagement
 			for (int i = from; i <= to; ++i)
 			{
 				_sceneLoader.UnloadScene(_scenes[i]);
-				_sceneCache.Remove(_scenes[i].ControlHandle);
+				lock (this)
+				{
+					_sceneCache.Remove(_scenes[i].ControlHandle);
+				}
             }
 			_scenes.RemoveRange(from, (to - from + 1));
 		}

@@ -132,8 +132,7 @@ namespace Fensavex.Framework.UI.SceneManagement
             int childCount = parent.GetChildCount();
             for (int i = 0; i < childCount; ++i)
             {
-                // A child that is not a UIContainer becomes null here and is passed on to the
-                // recursive call.
+                // The child list holds only UIContainers, so the cast never gives null.
                 UIContainer child = parent.GetAt(i) as UIContainer;
                 PatchControlID(child);
             }

@@ -247,8 +247,9 @@ namespace Fensavex.Framework.UI.Text
 		}
 
 		/// <summary>
-		/// This needs at least one line, which CalculateTextSize always produces. Each line's
-		/// origin is offset so that drawing at _position lands it aligned inside the box.
+		/// This needs at least one line, which CalculateTextSize always produces. Each line is drawn
+		/// at its aligned centre, with its origin at the centre of the unscaled text, since the
+		/// sprite batch scales the origin with the text.
 		/// </summary>
 		protected void CalculateTextAlignment()
 		{
@@ -273,8 +274,8 @@ namespace Fensavex.Framework.UI.Text
 					(_boundingRectangleSize.X - _lines[i].Bounds.X) * 0.5f * alignmentX;
 				float originY = positionY + halfTextSize.Y;
 
-				_lines[i].Position = _position;
-				_lines[i].Origin = halfTextSize + new Vector2(_position.X - positionX, _position.Y - originY);
+				_lines[i].Position = new Vector2(positionX, originY);
+				_lines[i].Origin = _font.Instance.MeasureString(_lines[i].Text) * 0.5f;
 
 				// increment vertical position of next line
 				positionY += _lines[i].Bounds.Y;
@@ -331,9 +332,8 @@ namespace Fensavex.Framework.UI.Text
 			_renderInstance.Color = _color;
 			_renderInstance.Font = _font.Instance;
 			_renderInstance.Rotation = 0;
-			// Scales above 1 in either axis are drawn at 1, although line bounds were still
-			// measured with the full Scale.
-			_renderInstance.Scale = (_scale.X <= 1.0f && _scale.Y <= 1.0f) ? _scale : new Vector2(1.0f);
+			// Drawn at the Scale the line bounds were measured with.
+			_renderInstance.Scale = _scale;
 			_renderInstance.SpriteBatch = _spriteBatch;
 			_renderInstance.ShadowColor = _shadowColor;
 			_renderInstance.ShadowPosition = _shadowPosition;
