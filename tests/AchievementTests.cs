@@ -71,6 +71,21 @@ namespace Fensavex.Tests
         }
 
         [Fact]
+        public void AnAwardAskedBeforeTheProfileHasLoadedIsAnnouncedOnceItHas()
+        {
+            IUserAchievementManager achievements = _game.Service<IUserAchievementManager>();
+            using (SynchronizationTests.OtherMachine events = new SynchronizationTests.OtherMachine(_game, AchievementEvents.AchievementAwarded))
+            using (LeaderboardTests.FreshProfile profile = new LeaderboardTests.FreshProfile(_game, PlayerIndex.Three, "Ach"))
+            {
+                Assert.False(achievements.AreAchievementsLoaded(profile.Index));
+                Assert.True(achievements.AwardAchievement(profile.Index, 2, null, null));
+                profile.WaitUntilLoaded();
+                Assert.Equal(2u, events.Heard<AchievementAwardedEventArgs>(AchievementEvents.AchievementAwarded).AchievementID);
+                Assert.True(achievements.IsAchievementAwarded(profile.Index, 2));
+            }
+        }
+
+        [Fact]
         public void InTheTrialAnAwardIsAnnouncedButNotSaved()
         {
             IUserAchievementManager achievements = _game.Service<IUserAchievementManager>();

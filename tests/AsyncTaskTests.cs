@@ -60,5 +60,16 @@ namespace Fensavex.Tests
             Assert.Equal("empty", _ready[0].EventContext);
             Assert.Null(_ready[0].Result);
         }
+
+        [Fact]
+        public void AWorkerThatThrowsStillReportsWithoutAResult()
+        {
+            _game.Service<IAsyncTaskService>().AddTask(
+                delegate(object context) { throw new System.IO.FileNotFoundException("scene"); }, null, TaskReady, "broken");
+
+            Assert.True(_game.RunUntil(() => _ready.Count == 1));
+            Assert.Equal("broken", _ready[0].EventContext);
+            Assert.Null(_ready[0].Result);
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Fensavex.Framework.Core;
 using Fensavex.Framework.Core.Leaderboards;
 using Fensavex.Framework.Event;
@@ -321,6 +322,55 @@ namespace Fensavex.Tests
                 LeaderboardRecord[] sent = (LeaderboardRecord[])Board(other.Received<EventComponentArgs>(session.Host, LeaderboardEvent.Leaderboard_Synchronization_DataUpdate), 1);
                 Assert.Equal(new string[] { "Carol", profile.Gamertag }, Array.ConvertAll(sent, r => r.GamerTag));
                 Assert.Equal(new string[] { "Eve" }, (string[])Board(other.Received<EventComponentArgs>(session.Host, LeaderboardEvent.Leaderboard_Synchronization_DataNeeded), 1));
+            }
+        }
+
+        [Fact]
+        public void APeerStartingTheSyncBeforeThisMachinesBoardsHaveLoadedIsNotAnswered()
+        {
+            using (FreshProfile profile = new FreshProfile(_game, PlayerIndex.Two, "Lb"))
+            using (SynchronizationTests.OtherMachine other = new SynchronizationTests.OtherMachine(_game))
+            {
+                // The profile's device is slow, so its settings and boards are still loading.
+                ManualResetEventSlim gate = new ManualResetEventSlim();
+                UserSettingsTests.SlowDevice.Hold(_game, profile.Index, gate);
+                try
+                {
+                    NetworkSession session = other.Join("LbHost");
+                    Hashtable offered = new Hashtable();
+                    offered[1] = SyncRecords("Eve", DateTime.UtcNow);
+                    other.Send(session.Host, LocalGamerOf(session, profile.Index), LeaderboardEvent.Leaderboard_Synchronization_Initiate, SyncArgs("Initiate", offered));
+                    Assert.Null(other.Received<EventComponentArgs>(session.Host, LeaderboardEvent.Leaderboard_Synchronization_DataUpdate, null, 20));
+                }
+                finally
+                {
+                    gate.Set();
+                }
+                profile.WaitUntilLoaded();
+            }
+        }
+
+        [Fact]
+        public void SyncMessagesForAnotherMachinesPlayerAreLeftToThatMachine()
+        {
+            using (FreshProfile profile = new FreshProfile(_game, PlayerIndex.Two, "Lb"))
+            using (SynchronizationTests.OtherMachine other = new SynchronizationTests.OtherMachine(_game, LeaderboardEvent.Leaderboard_DataReady))
+            {
+                profile.WaitUntilLoaded();
+                NetworkSession session = other.Join("LbHost");
+                IPlayer host = other.Players.FindPlayerByID(session.Host.Id);
+                IPlayer local = other.Players.FindPlayerByID(LocalGamerOf(session, profile.Index).Id);
+                Hashtable update = new Hashtable();
+                update[1] = new LeaderboardRecord[] { Record("Dave", 70, DateTime.UtcNow) };
+                Hashtable needed = new Hashtable();
+                needed[1] = new string[] { "Dave" };
+
+                // Posted as the messaging service posts a message between players on one machine,
+                // here addressed to the host's player.
+                other.Events.PostEvent(LeaderboardEvent.Leaderboard_Synchronization_DataUpdate, this, new NetworkMessageEventArgs(host, local, SyncArgs("DataReady", update)));
+                other.Events.PostEvent(LeaderboardEvent.Leaderboard_Synchronization_DataNeeded, this, new NetworkMessageEventArgs(host, local, SyncArgs("DataNeeded", needed)));
+                _game.RunFrames(3);
+                Assert.Empty(Read(other, profile.Index, 1));
             }
         }
 

@@ -19,6 +19,7 @@ namespace Fensavex.Tests
             ILocalizationService strings = _game.Service<ILocalizationService>();
             Assert.Equal("en", strings.Locale);
             Assert.Equal("Leaves the game.", LocalizationHelper.GetStringByID("MainMenu_Exit_Tooltip"));
+            Assert.Equal("Test_NoSuchString", LocalizationHelper.GetStringByID("Test_NoSuchString"));
 
             strings.AddPackage("test", "<strings><string id='MainMenu_Exit_Tooltip'>Other</string>"
                 + "<string id='Test_Greeting'>Hello [name], [count] chips</string></strings>");

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Fensavex.Framework.Core;
 using Fensavex.Framework.Event;
 using Microsoft.Xna.Framework;
@@ -90,6 +92,61 @@ namespace Fensavex.Tests
             Assert.True(settings.Get(PlayerIndex.Two, "Chips", ref chips));
             Assert.Equal(1500, chips);
             Assert.Equal(new string[] { "load True", "save True", "load True" }, _results);
+        }
+
+        public static class SlowDevice
+        {
+            /// <summary>
+            /// Holds the player's storage device busy, as a slow device does, until the gate opens.
+            /// </summary>
+            public static void Hold(GameFixture game, PlayerIndex index, ManualResetEventSlim gate)
+            {
+                game.Service<IStorageService>().ReadDataAsync(new DataOperationContext(index, null, null,
+                    delegate { gate.Wait(); }, game.Service<IConfigurationService>().GetString("ContainerName"), "busy.bin"));
+            }
+        }
+
+        [Fact]
+        public void ASaveAskedWhileTheLastOneIsStillWritingIsWrittenAfterIt()
+        {
+            IUserSettingsService settings = _game.Service<IUserSettingsService>();
+            IUserSettingsPersistService persist = _game.Service<IUserSettingsPersistService>();
+            SignIn();
+            ManualResetEventSlim gate = new ManualResetEventSlim();
+            SlowDevice.Hold(_game, PlayerIndex.Two, gate);
+            settings.Set(PlayerIndex.Two, "Chips", 1);
+            persist.Save(PlayerIndex.Two);
+            _game.RunFrames(1);
+            settings.Set(PlayerIndex.Two, "Chips", 2);
+            persist.Save(PlayerIndex.Two);
+            gate.Set();
+            Assert.True(_game.RunUntil(() => _results.Count == 3, 60));
+
+            GamerServicesComponent.SimulateSignOut(PlayerIndex.Two);
+            SignIn();
+            int chips = 0;
+            Assert.True(settings.Get(PlayerIndex.Two, "Chips", ref chips));
+            Assert.Equal(2, chips);
+        }
+
+        [Fact]
+        public void AWriteThatFailsIsReportedOnceAndTheNextRequestStillRuns()
+        {
+            IStorageService storage = _game.Service<IStorageService>();
+            string container = _game.Service<IConfigurationService>().GetString("ContainerName");
+            ConcurrentQueue<bool> written = new ConcurrentQueue<bool>();
+            // A folder in the file's place: the write to it fails while the device stays connected.
+            Directory.CreateDirectory(_file);
+            foreach (string name in new string[] { Path.GetFileName(_file), Path.GetFileName(_file) + ".next" })
+            {
+                storage.WriteDataAsync(new DataOperationContext(PlayerIndex.Two, null, new byte[1],
+                    delegate(DataOperationContext data, bool success) { written.Enqueue(success); }, container, name));
+            }
+            _game.RunUntil(() => written.Count >= 2, 60);
+            _game.RunFrames(5);
+            Directory.Delete(_file);
+            File.Delete(_file + ".next");
+            Assert.Equal(new bool[] { false, true }, written.ToArray());
         }
 
         [Fact]

@@ -301,8 +301,8 @@ namespace Fensavex.Framework.Achievements {
         }
 
         /// <summary>
-        /// Clears any queued or pending requests before reading the stored awards, so requests made
-        /// before the load are dropped.
+        /// Clears any pending requests before reading the stored awards. Requests made before the
+        /// load stay queued, unless the stored awards already hold them.
         /// </summary>
         private void OnUserProfileLoaded(PlayerIndex playerIndex) {
             ResetAchievementState(playerIndex, UserAchievementState.Ready);
@@ -310,6 +310,8 @@ namespace Fensavex.Framework.Achievements {
             // Read the user settings to see if this user has earned
             // an achievement in the past.
             RefreshAwardedAchievements(playerIndex);
+            GetAchievementDataByPlayerIndex(playerIndex).WaitingForAward.RemoveAll(
+                request => IsAchievementAwarded(playerIndex, request.AchievementID));
 
             // Send message saying achievements are ready to query
             IEventService eventService = (IEventService)GameServiceHelper.GetService(typeof(IEventService));
@@ -318,8 +320,8 @@ namespace Fensavex.Framework.Achievements {
         }
 
         /// <summary>
-        /// Clears Awarded, AwardPending and WaitingForAward and sets the given state. Sign-out uses
-        /// None, so later award requests queue until a profile loads again.
+        /// Clears Awarded and AwardPending and sets the given state. Sign-out uses None, which also
+        /// clears WaitingForAward, so later award requests queue until a profile loads again.
         /// </summary>
         private void ResetAchievementState(PlayerIndex playerIndex, UserAchievementState state) {
             UserAchievementData userData = GetAchievementDataByPlayerIndex(playerIndex);
@@ -328,7 +330,9 @@ namespace Fensavex.Framework.Achievements {
             userData.AwardPending.Clear();
 
             userData.State = state;
-            userData.WaitingForAward.Clear();
+            if (UserAchievementState.None == state) {
+                userData.WaitingForAward.Clear();
+            }
         }
 
         private void SubscribeToEvents() {

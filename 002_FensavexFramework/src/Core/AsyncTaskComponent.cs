@@ -120,10 +120,18 @@ namespace Fensavex.Framework.Core
       AsyncTaskContext taskContext = (AsyncTaskContext)context;
       object result = null;
 
-      // A null callback is allowed; the ready event is still posted, with a null result.
+      // A null callback is allowed; the ready event is still posted, with a null result, as it is
+      // when the callback throws.
       if (taskContext.Callback != null)
       {
-        result = taskContext.Callback(taskContext.Context);
+        try
+        {
+          result = taskContext.Callback(taskContext.Context);
+        }
+        catch (Exception)
+        {
+          result = null;
+        }
       }
 
       // A null ready event means the task is fire-and-forget and nothing is posted.

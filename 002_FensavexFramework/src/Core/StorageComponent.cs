@@ -33,8 +33,8 @@ namespace Fensavex.Framework.Core
             /// </summary>
             private Queue<OperationRequest> _operationQueue;
             /// <summary>
-            /// Stays set while the job runs and after a failed job, so a request that fails is
-            /// retried rather than dropped; it is cleared only on success.
+            /// Stays set while the job runs and after a job that found the device disconnected, so
+            /// that request is retried rather than dropped; it is cleared once the job is done.
             /// </summary>
             private OperationRequest _activeRequest;
 
@@ -342,7 +342,7 @@ namespace Fensavex.Framework.Core
         /// <param name="playerIndex">Index of player supplied device using for operation</param>
         /// <param name="device">Device using for operation</param>
         /// <param name="context">Default read routine context</param>
-        /// <returns>True if operation is completed successfully</returns>
+        /// <returns>True if the operation is done, whether or not the read succeeded</returns>
         private bool ReadOperationDelegate(PlayerIndex playerIndex, StorageDevice device, Object context)
         {
             /// we are unable to proceed, which is not error, next
@@ -367,8 +367,8 @@ namespace Fensavex.Framework.Core
                     /// create path by combining storage path with file name
                     string path = Path.Combine(storageContainer.Path, doc.FileName);
 
-                    // Any read error becomes success = false; the caller then reports failure and
-                    // returns false, which sends the bucket back to device selection.
+                    // Any read error becomes success = false, which the ready callback reports;
+                    // the request is still done, as the device is connected.
                     try
                     {
                         // A missing file is not a failure: the data stays as it was and the
@@ -396,7 +396,7 @@ namespace Fensavex.Framework.Core
             if (connected)
             {
                 /// we are done
-                return success;
+                return true;
             }
 
             /// try again
@@ -409,7 +409,7 @@ namespace Fensavex.Framework.Core
         /// <param name="playerIndex">Index of player supplied device using for operation</param>
         /// <param name="device">Device using for operation</param>
         /// <param name="context">Default write routine context</param>
-        /// <returns>True if operation is completed successfully</returns>
+        /// <returns>True if the operation is done, whether or not the write succeeded</returns>
         private bool WriteOperationDelegate(PlayerIndex playerIndex, StorageDevice device, Object context)
         {
             /// we are unable to proceed, which is not error, next
@@ -434,8 +434,8 @@ namespace Fensavex.Framework.Core
                     /// create path by combining storage path with file name
                     string path = Path.Combine(storageContainer.Path, doc.FileName);
 
-                    // Write errors are handled like read errors: reported as failure and the
-                    // request kept for a retry after reselection.
+                    // Write errors are handled like read errors: reported as failure, and the
+                    // request is done.
                     try
                     {
                         fileService.WriteAsBytes(path, doc.Data);
@@ -460,7 +460,7 @@ namespace Fensavex.Framework.Core
             if (connected)
             {
                 /// we are done
-                return success;
+                return true;
             }
 
             /// try again

@@ -101,7 +101,6 @@ namespace Fensavex.Framework.Core
                 }
             }
 
-            // An empty list leaves _assemblies null, and the loop in GetPrivateType then fails.
             if(assembly_name_list.Count > 0)
             {
                 // One extra slot holds the XNA framework assembly so its types always resolve.
@@ -113,6 +112,11 @@ namespace Fensavex.Framework.Core
 
                 // Add the Vector3 assembly part
                 _assemblies[_assemblies.Length - 1] = typeof(Microsoft.Xna.Framework.Vector3).Assembly;
+            }
+            else
+            {
+                // With no listed assembly only the XNA framework assembly is searched.
+                _assemblies = new Assembly[] { typeof(Microsoft.Xna.Framework.Vector3).Assembly };
             }
         }
     }

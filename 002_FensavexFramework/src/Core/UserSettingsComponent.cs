@@ -199,6 +199,15 @@ namespace Fensavex.Framework.Core
             eventService.UnsubscribeAll(this);
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                UnsubscribeFromEvents();
+            }
+            base.Dispose(disposing);
+        }
+
         private void OnPlayerSignedIn(EventID eventID, object owner, EventComponentArgs eventArgs)
         {
             SignInChangedEventArgs args = (SignInChangedEventArgs)eventArgs;
@@ -272,16 +281,15 @@ namespace Fensavex.Framework.Core
                     profileName
                     );
 
-                storageService.ReadDataAsync(data);
-
-                // The state is set after ReadDataAsync returns. DataReadReadyCallback ignores a
-                // slot that is not Loading, so a callback that finishes before this point is
-                // dropped.
+                // The state is set before ReadDataAsync is called: DataReadReadyCallback ignores a
+                // slot that is not Loading, and it may run before the call returns.
                 lock (_userSettings[(int)playerIndex])
                 {
                     _userSettings[(int)playerIndex].State = UserSettingState.Loading;
                     _userSettings[(int)playerIndex].RequestingState = UserSettingState.Ready;
                 }
+
+                storageService.ReadDataAsync(data);
             }
             else
             {
@@ -345,7 +353,10 @@ namespace Fensavex.Framework.Core
                 {
                     BinaryWriter writer = new BinaryWriter(stream);
                     Serializer serializer = new Serializer(TypeInfoStorage.Instance.TypeRegistrar);
-                    serializer.Serialize(_userSettings[(int)playerIndex].Settings, writer);
+                    lock (_userSettings[(int)playerIndex])
+                    {
+                        serializer.Serialize(_userSettings[(int)playerIndex].Settings, writer);
+                    }
                     binaryData = stream.ToArray();
                 }
 
@@ -358,14 +369,14 @@ namespace Fensavex.Framework.Core
                     profileName
                     );
 
-                storageService.WriteDataAsync(data);
-
                 // As with loading, the slot must be Saving before the write callback is accepted.
                 lock (_userSettings[(int)playerIndex])
                 {
                     _userSettings[(int)playerIndex].State = UserSettingState.Saving;
                     _userSettings[(int)playerIndex].RequestingState = UserSettingState.Ready;
                 }
+
+                storageService.WriteDataAsync(data);
             }
             else
             {
@@ -447,8 +458,13 @@ namespace Fensavex.Framework.Core
                 lock (_userSettings[(int)playerIndex])
                 {
                     _userSettings[(int)playerIndex].State = UserSettingState.Ready;
-                    _userSettings[(int)playerIndex].RequestingState =
-                        _userSettings[(int)playerIndex].State;
+                    // A save asked for while this one was writing stays requested, so the changes
+                    // made since are written next.
+                    if (UserSettingState.NeedSave != _userSettings[(int)playerIndex].RequestingState)
+                    {
+                        _userSettings[(int)playerIndex].RequestingState =
+                            _userSettings[(int)playerIndex].State;
+                    }
                 }
 
                 UserSettingsEventArgs args = new UserSettingsEventArgs(playerIndex, success);

@@ -513,6 +513,12 @@ namespace Fensavex.Framework.Core.Leaderboards
             AddPlayerToActive(from, args.GamerTag, false);
             LeaderboardData toData =
                 GetLeaderboardDataByPlayerIndex(((to as ILivePlayer).LiveGamer as LocalNetworkGamer).SignedInGamer.PlayerIndex);
+            // Boards not loaded yet (or dropped at sign-out) have nothing to compare, so the
+            // request goes unanswered.
+            if (toData.State != LeaderboardDataState.Ready)
+            {
+                return;
+            }
 
             LeaderboardSyncDataReadyArgs dataReadyArgs;
             LeaderboardSyncDataNeededArgs dataNeededArgs;
@@ -578,6 +584,10 @@ namespace Fensavex.Framework.Core.Leaderboards
         private void ProcessDataReadyRequest(IPlayer from, IPlayer to,
             LeaderboardSyncDataReadyArgs dataReadyArgs)
         {
+            if (!((to as ILivePlayer).LiveGamer as NetworkGamer).IsLocal)
+            {
+                return;
+            }
             AddPlayerToActive(from, dataReadyArgs.GamerTag, false);
             LeaderboardData toData =
                 GetLeaderboardDataByPlayerIndex(((to as ILivePlayer).LiveGamer as LocalNetworkGamer).SignedInGamer.PlayerIndex);
@@ -637,6 +647,10 @@ namespace Fensavex.Framework.Core.Leaderboards
         private void ProcessDataNeededRequest(IPlayer from, IPlayer to,
             LeaderboardSyncDataNeededArgs dataNeededArgs)
         {
+            if (!((to as ILivePlayer).LiveGamer as NetworkGamer).IsLocal)
+            {
+                return;
+            }
             AddPlayerToActive(from, dataNeededArgs.GamerTag, false);
             LeaderboardData toData =
                 GetLeaderboardDataByPlayerIndex(((to as ILivePlayer).LiveGamer as LocalNetworkGamer).SignedInGamer.PlayerIndex);
