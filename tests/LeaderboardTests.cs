@@ -341,6 +341,14 @@ namespace Fensavex.Tests
                     offered[1] = SyncRecords("Eve", DateTime.UtcNow);
                     other.Send(session.Host, LocalGamerOf(session, profile.Index), LeaderboardEvent.Leaderboard_Synchronization_Initiate, SyncArgs("Initiate", offered));
                     Assert.Null(other.Received<EventComponentArgs>(session.Host, LeaderboardEvent.Leaderboard_Synchronization_DataUpdate, null, 20));
+                    // Replies of a sync reaching the boards before they load are not taken either.
+                    Hashtable update = new Hashtable();
+                    update[1] = new LeaderboardRecord[] { Record("Eve", 70, DateTime.UtcNow) };
+                    Hashtable needed = new Hashtable();
+                    needed[1] = new string[] { "Eve" };
+                    other.Send(session.Host, LocalGamerOf(session, profile.Index), LeaderboardEvent.Leaderboard_Synchronization_DataUpdate, SyncArgs("DataReady", update));
+                    other.Send(session.Host, LocalGamerOf(session, profile.Index), LeaderboardEvent.Leaderboard_Synchronization_DataNeeded, SyncArgs("DataNeeded", needed));
+                    Assert.Null(other.Received<EventComponentArgs>(session.Host, LeaderboardEvent.Leaderboard_Synchronization_DataUpdate, null, 20));
                 }
                 finally
                 {

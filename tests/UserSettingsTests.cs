@@ -150,7 +150,7 @@ namespace Fensavex.Tests
         }
 
         [Fact]
-        public void AnEmptySettingsFileLoadsAsNoSettings()
+        public void AnEmptySettingsFileLoadsAsNoSettingsAndACutOneAsAFailedLoad()
         {
             File.WriteAllBytes(_file, new byte[0]);
             SignIn();
@@ -158,6 +158,15 @@ namespace Fensavex.Tests
             int chips = 0;
             Assert.False(_game.Service<IUserSettingsService>().Get(PlayerIndex.Two, "Chips", ref chips));
             Assert.Equal(new string[] { "load True" }, _results);
+
+            // A file cut short cannot be read back: it loads as a failed read with no settings, once.
+            GamerServicesComponent.SimulateSignOut(PlayerIndex.Two);
+            _game.RunFrames(2);
+            File.WriteAllBytes(_file, new byte[] { 0, 1, 2 });
+            SignIn();
+            _game.RunFrames(5);
+            Assert.False(_game.Service<IUserSettingsService>().Get(PlayerIndex.Two, "Chips", ref chips));
+            Assert.Equal(new string[] { "load True", "load False" }, _results);
         }
     }
 }

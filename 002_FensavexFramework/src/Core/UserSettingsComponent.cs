@@ -407,7 +407,17 @@ namespace Fensavex.Framework.Core
                     {
                         BinaryReader reader = new BinaryReader(stream);
                         Serializer serializer = new Serializer(TypeInfoStorage.Instance.TypeRegistrar);
-                        object[] deserializedData = serializer.Deserialize(reader);
+                        object[] deserializedData = null;
+                        // A file that cannot be read back is reported as a failed read, with an
+                        // empty table, instead of failing the storage request again every frame.
+                        try
+                        {
+                            deserializedData = serializer.Deserialize(reader);
+                        }
+                        catch
+                        {
+                            success = false;
+                        }
 
                         // An empty file (nothing deserialized) gives an empty table. If the first
                         // element is not a Hashtable, the cast throws.

@@ -591,6 +591,11 @@ namespace Fensavex.Framework.Core.Leaderboards
             AddPlayerToActive(from, dataReadyArgs.GamerTag, false);
             LeaderboardData toData =
                 GetLeaderboardDataByPlayerIndex(((to as ILivePlayer).LiveGamer as LocalNetworkGamer).SignedInGamer.PlayerIndex);
+            // As in the initiate handler, boards not loaded (or dropped at sign-out) take nothing.
+            if (toData.State != LeaderboardDataState.Ready)
+            {
+                return;
+            }
 
             lock (toData)
             {
@@ -654,6 +659,11 @@ namespace Fensavex.Framework.Core.Leaderboards
             AddPlayerToActive(from, dataNeededArgs.GamerTag, false);
             LeaderboardData toData =
                 GetLeaderboardDataByPlayerIndex(((to as ILivePlayer).LiveGamer as LocalNetworkGamer).SignedInGamer.PlayerIndex);
+            // Boards not loaded (or dropped at sign-out) have no records to send.
+            if (toData.State != LeaderboardDataState.Ready)
+            {
+                return;
+            }
 
             LeaderboardSyncDataReadyArgs dataReadyArgs = new LeaderboardSyncDataReadyArgs();
             dataReadyArgs.Records = new Hashtable();
