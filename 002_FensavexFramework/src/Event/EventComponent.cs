@@ -265,18 +265,8 @@ namespace Fensavex.Framework.Event
 
         public Boolean UnsubscribeAll(Object owner)
         {
-            lock (_listenersToAdd)
-            {
-                _listenersToAdd.RemoveAll(delegate(EventSubscribeUnsubscribeItem item)
-                {
-                    return item.Owner == owner;
-                });
-            }
-            lock (_listenersToRemove)
-            {
-                _listenersToRemove.Add(new EventSubscribeUnsubscribeItem(null, owner));
-            }
-            return true;
+            // A null id stands for every event of the owner.
+            return Unsubscribe(null, owner);
         }
 
         /// <summary>
