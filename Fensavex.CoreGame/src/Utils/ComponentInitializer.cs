@@ -28,7 +28,7 @@ namespace Fensavex.CoreGame.Utils
         private static string _waveBankFile = "data\\sound\\wavebank.xwb";
         private static string _xmlTypesDescription = "data\\xmlmappings.xml";
         private static string _binaryTypesDescription = "data\\typeregistrar.xml";
-        private static string _achiementsDescriptionPath = "data\\achievements.xml";
+        private static string _achievementsDescriptionPath = "data\\achievements.xml";
         private static string _networkEventListPath = "data\\networkeventlist.xml";
         private static string _fontDescriptionFile = "data\\fonts\\fonts.xml";
         private static string _localizationStrings = "data\\ui\\localization\\en\\strings.xml";
@@ -45,7 +45,7 @@ namespace Fensavex.CoreGame.Utils
         {
             IFileService fileService =
                 (IFileService)serviceContainer.GetService(typeof(IFileService));
-            IConfigurationLoaderService configerationLoaderService =
+            IConfigurationLoaderService configurationLoaderService =
                 (IConfigurationLoaderService)serviceContainer.GetService(typeof(IConfigurationLoaderService));
             IImpersonationLoaderService impersonationLoaderService =
                 (IImpersonationLoaderService)serviceContainer.GetService(typeof(IImpersonationLoaderService));
@@ -73,12 +73,12 @@ namespace Fensavex.CoreGame.Utils
 
             // Settings load before the other files, and the UI scene loader at the end reads the
             // UIAssembly keys from this configuration.
-            if (configerationLoaderService != null)
+            if (configurationLoaderService != null)
             {
                 if (fileService.Exists(_ConfigFile))
                 {
                     string settings = fileService.ReadAsString(_ConfigFile);
-                    configerationLoaderService.LoadSettings(settings);
+                    configurationLoaderService.LoadSettings(settings);
                 }
             }
 
@@ -106,15 +106,15 @@ namespace Fensavex.CoreGame.Utils
             // container service, so it runs whatever services are present.
             if (fileService.Exists(_binaryTypesDescription))
             {
-                string registary = fileService.ReadAsString(_binaryTypesDescription);
-                TypeInfoStorage.Instance.LoadRegisteredTypes(registary);
+                string registry = fileService.ReadAsString(_binaryTypesDescription);
+                TypeInfoStorage.Instance.LoadRegisteredTypes(registry);
             }
 
             if (achievementBankSettings != null)
             {
-                if (fileService.Exists(_achiementsDescriptionPath))
+                if (fileService.Exists(_achievementsDescriptionPath))
                 {
-                    string names = fileService.ReadAsString(_achiementsDescriptionPath);
+                    string names = fileService.ReadAsString(_achievementsDescriptionPath);
                     achievementBankSettings.Load(names);
                 }
             }
