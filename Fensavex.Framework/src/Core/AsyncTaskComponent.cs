@@ -65,7 +65,7 @@ namespace Fensavex.Framework.Core
       base.Update(gameTime);
     }
 
-    public void AddTask(AsynkTaskWorker callback, object context, EventID readyEvent, object eventContext)
+    public void AddTask(AsyncTaskWorker callback, object context, EventID readyEvent, object eventContext)
     {
       // Returns immediately; the callback runs on a pool thread, so it must not touch state owned
       // by the game thread.
@@ -77,7 +77,7 @@ namespace Fensavex.Framework.Core
     #region Async task entry context
     private class AsyncTaskContext
     {
-      public AsyncTaskContext(AsynkTaskWorker callback, object context, EventID readyEvent, object eventContext)
+      public AsyncTaskContext(AsyncTaskWorker callback, object context, EventID readyEvent, object eventContext)
       {
         _callback = callback;
         _context = context;
@@ -85,7 +85,7 @@ namespace Fensavex.Framework.Core
         _eventContext = eventContext;
       }
 
-      public AsynkTaskWorker Callback
+      public AsyncTaskWorker Callback
       {
         get { return _callback; }
       }
@@ -106,7 +106,7 @@ namespace Fensavex.Framework.Core
       }
 
       private Object _context;
-      private AsynkTaskWorker _callback;
+      private AsyncTaskWorker _callback;
       private EventID _readyEvent;
       private object _eventContext;
     }

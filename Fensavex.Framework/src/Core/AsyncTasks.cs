@@ -8,7 +8,7 @@ namespace Fensavex.Framework.Core
     /// </summary>
     /// <param name="context">Delegate context</param>
     /// <returns>If something need to be returned from asynk method</returns>
-    public delegate Object AsynkTaskWorker(Object context);
+    public delegate Object AsyncTaskWorker(Object context);
 
     /// <summary>
     /// Parallel execution library
@@ -22,6 +22,6 @@ namespace Fensavex.Framework.Core
         /// <param name="context">Caller context</param>
         /// <param name="readyEvent">Callback if work is done</param>
         /// <param name="eventContext">Callback context</param>
-        void AddTask(AsynkTaskWorker callback, Object context, Fensavex.Framework.Event.EventID readyEvent, Object eventContext);
+        void AddTask(AsyncTaskWorker callback, Object context, Fensavex.Framework.Event.EventID readyEvent, Object eventContext);
     }
 }
