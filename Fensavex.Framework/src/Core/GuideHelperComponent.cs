@@ -122,25 +122,25 @@ namespace Fensavex.Framework.Core
 
         public void BeginShowStorageDeviceSelector(AsyncCallback callback, object state)
         {
-            GuideJob job = new ShowDeviceSelector0Job(callback, state);
+            GuideJob job = new ShowDeviceSelectorJob(callback, state);
             _jobs.Enqueue(job);
         }
 
         public void BeginShowStorageDeviceSelector(PlayerIndex player, AsyncCallback callback, object state)
         {
-            GuideJob job = new ShowDeviceSelector1Job(player, callback, state);
+            GuideJob job = new ShowDeviceSelectorForPlayerJob(player, callback, state);
             _jobs.Enqueue(job);
         }
 
         public void BeginShowStorageDeviceSelector(int sizeInBytes, int directoryCount, AsyncCallback callback, object state)
         {
-            GuideJob job = new ShowDeviceSelector2Job(sizeInBytes, directoryCount, callback, state);
+            GuideJob job = new ShowDeviceSelectorWithSizeJob(sizeInBytes, directoryCount, callback, state);
             _jobs.Enqueue(job);
         }
 
         public void BeginShowStorageDeviceSelector(PlayerIndex player, int sizeInBytes, int directoryCount, AsyncCallback callback, object state)
         {
-            GuideJob job = new ShowDeviceSelector3Job(player, sizeInBytes, directoryCount, callback, state);
+            GuideJob job = new ShowDeviceSelectorForPlayerWithSizeJob(player, sizeInBytes, directoryCount, callback, state);
             _jobs.Enqueue(job);
         }
 
@@ -299,11 +299,11 @@ namespace Fensavex.Framework.Core
             }
         }
 
-        private class ShowDeviceSelector0Job : GuideJob
+        private class ShowDeviceSelectorJob : GuideJob
         {
             private AsyncCallback _callback;
             private object _state;
-            public ShowDeviceSelector0Job(AsyncCallback callback, object state)
+            public ShowDeviceSelectorJob(AsyncCallback callback, object state)
             {
                 _callback = callback;
                 _state = state;
@@ -314,12 +314,12 @@ namespace Fensavex.Framework.Core
             }
         }
 
-        private class ShowDeviceSelector1Job : GuideJob
+        private class ShowDeviceSelectorForPlayerJob : GuideJob
         {
             private PlayerIndex _player;
             private AsyncCallback _callback;
             private object _state;
-            public ShowDeviceSelector1Job(PlayerIndex player, AsyncCallback callback, object state)
+            public ShowDeviceSelectorForPlayerJob(PlayerIndex player, AsyncCallback callback, object state)
             {
                 _player = player;
                 _callback = callback;
@@ -331,13 +331,13 @@ namespace Fensavex.Framework.Core
             }
         }
 
-        private class ShowDeviceSelector2Job : GuideJob
+        private class ShowDeviceSelectorWithSizeJob : GuideJob
         {
             private int _sizeInBytes;
             private int _directoryCount;
             private AsyncCallback _callback;
             private object _state;
-            public ShowDeviceSelector2Job(int sizeInBytes, int directoryCount, AsyncCallback callback, object state)
+            public ShowDeviceSelectorWithSizeJob(int sizeInBytes, int directoryCount, AsyncCallback callback, object state)
             {
                 _sizeInBytes = sizeInBytes;
                 _directoryCount = directoryCount;
@@ -350,14 +350,14 @@ namespace Fensavex.Framework.Core
             }
         }
 
-        private class ShowDeviceSelector3Job : GuideJob
+        private class ShowDeviceSelectorForPlayerWithSizeJob : GuideJob
         {
             private PlayerIndex _player;
             private int _sizeInBytes;
             private int _directoryCount;
             private AsyncCallback _callback;
             private object _state;
-            public ShowDeviceSelector3Job(PlayerIndex player, int sizeInBytes, int directoryCount, AsyncCallback callback, object state)
+            public ShowDeviceSelectorForPlayerWithSizeJob(PlayerIndex player, int sizeInBytes, int directoryCount, AsyncCallback callback, object state)
             {
                 _player = player;
                 _sizeInBytes = sizeInBytes;
