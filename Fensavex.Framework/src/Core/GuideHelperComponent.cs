@@ -72,13 +72,13 @@ namespace Fensavex.Framework.Core
             {
                 // Jobs run in enqueue order. At most one starts per frame, even when the earlier
                 // job returned null and finished at once.
-                GuideJob temp = _jobs.Dequeue();
+                GuideJob job = _jobs.Dequeue();
                 _pendingResult = null;
                 // Exceptions from the Guide call are swallowed, so a failed request is dropped
                 // without the caller's callback ever running.
                 try
                 {
-                    _pendingResult = temp.DoJob();                    
+                    _pendingResult = job.DoJob();                    
                 }
                 catch
                 {
