@@ -238,9 +238,9 @@ namespace Fensavex.Framework.Core
             }
 
             // remove all the done non recurrent timers.
-            ExpiredTimerCondition condition1 = new ExpiredTimerCondition(now);
+            ExpiredTimerCondition expiredCondition = new ExpiredTimerCondition(now);
             // Non-recurrent timers that have fired are dropped here, after all callbacks have run.
-            _timerEntries.RemoveAll(condition1.ExpiredPredicate);
+            _timerEntries.RemoveAll(expiredCondition.ExpiredPredicate);
 
             base.Update(gameTime);
         }
