@@ -237,13 +237,13 @@ namespace Fensavex.Framework.Core
             foreach (XmlNode parameter in parameters)
             {
                 // Get name of parameter.
-                string parameterName = ((XmlNode)parameter.Attributes[PRIVATE_CONFIG_XML_KEYS.AttrName]).Value;
+                string parameterName = parameter.Attributes[PRIVATE_CONFIG_XML_KEYS.AttrName].Value;
 
                 // Get type of parameter.
-                string parameterType = ((XmlNode)parameter.Attributes[PRIVATE_CONFIG_XML_KEYS.AttrType]).Value;
+                string parameterType = parameter.Attributes[PRIVATE_CONFIG_XML_KEYS.AttrType].Value;
 
                 // Get value as text.
-                string parameterValueText = ((XmlNode)parameter.Attributes[PRIVATE_CONFIG_XML_KEYS.AttrValue]).Value;
+                string parameterValueText = parameter.Attributes[PRIVATE_CONFIG_XML_KEYS.AttrValue].Value;
 
                 // Value form config.
                 object parameterValueData = null;

@@ -68,7 +68,7 @@ namespace Fensavex.Framework.Core
             XmlNodeList nodeList = xmlDoc.GetElementsByTagName("string");
             foreach(XmlNode node in nodeList)
             {
-                XmlAttribute idAttr = (XmlAttribute)node.Attributes["id"];
+                XmlAttribute idAttr = node.Attributes["id"];
                 if(idAttr != null)
                 {
                     // A duplicate id within one package throws; elements without an id are
