@@ -38,9 +38,7 @@ namespace Fensavex.Framework.Core
     {
       // Total game time in seconds, e.g. 2500 ms gives 2.5f; throws before the first Update
       // because _gameTime is still null.
-      float result = (float)(_gameTime.TotalGameTime.TotalMilliseconds / 1000.0);
-
-      return result;
+      return (float)(_gameTime.TotalGameTime.TotalMilliseconds / 1000.0);
     }
     #endregion
 

@@ -178,9 +178,7 @@ namespace Fensavex.Framework.Core
 		
 			// Clock ticks seed the channel; results are then not reproducible unless read back
 			// with GetRandomSeed.
-			ulong ki = (ulong)System.DateTime.Now.Ticks;
-
-			data.Ki = ki;
+			data.Ki = (ulong)System.DateTime.Now.Ticks;
 		}
 
 		public ulong[] CreateRandomArray(ChannelID id, ulong lowerLimit, ulong upperLimit)
@@ -261,8 +259,7 @@ namespace Fensavex.Framework.Core
 
 			data.Ki = GetNextKi(data.Ki);
 			// upperLimit 0 throws DivideByZeroException. The result lies in [0, upperLimit).
-			ulong result = data.Ki % upperLimit;
-			return result;
+			return data.Ki % upperLimit;
 		}
 
 		public ulong RandomRange(ChannelID id, ulong lowerLimit, ulong upperLimit)
@@ -273,8 +270,7 @@ namespace Fensavex.Framework.Core
 
 			data.Ki = GetNextKi(data.Ki);
 			// Result lies in [lower, upper); e.g. lower 10, upper 15 gives 10 to 14.
-			ulong result = (data.Ki % (upperLimit - lowerLimit)) + lowerLimit;
-			return result;
+			return (data.Ki % (upperLimit - lowerLimit)) + lowerLimit;
 		}
 
 		public ulong GetRandomSeed(ChannelID id)
@@ -314,8 +310,7 @@ namespace Fensavex.Framework.Core
 		#region Private Helpers
 		protected ulong GetArraySize(ulong lowerLimit, ulong upperLimit)
 		{
-			ulong count = upperLimit - lowerLimit;
-			return count;
+			return upperLimit - lowerLimit;
 		}
 
 
