@@ -198,8 +198,6 @@ namespace Fensavex.Framework.Core
 			if (upperLimit <= lowerLimit)
 				throw new System.Exception();
 
-			ulong count = GetArraySize(lowerLimit, upperLimit);
-
 			// Create initial array
 			int current = 0;
 			for (ulong i = lowerLimit; i < upperLimit; i++)
