@@ -178,9 +178,7 @@ namespace Fensavex.Framework.Core
 		
 			// Clock ticks seed the channel; results are then not reproducible unless read back
 			// with GetRandomSeed.
-			ulong ki = (ulong)System.DateTime.Now.Ticks;
-
-			data.Ki = ki;
+			data.Ki = (ulong)System.DateTime.Now.Ticks;
 		}
 
 		public ulong[] CreateRandomArray(ChannelID id, ulong lowerLimit, ulong upperLimit)
@@ -199,8 +197,6 @@ namespace Fensavex.Framework.Core
 			// elements; e.g. lower 3, upper 7 fills 3,4,5,6.
 			if (upperLimit <= lowerLimit)
 				throw new System.Exception();
-
-			ulong count = GetArraySize(lowerLimit, upperLimit);
 
 			// Create initial array
 			int current = 0;
@@ -261,8 +257,7 @@ namespace Fensavex.Framework.Core
 
 			data.Ki = GetNextKi(data.Ki);
 			// upperLimit 0 throws DivideByZeroException. The result lies in [0, upperLimit).
-			ulong result = data.Ki % upperLimit;
-			return result;
+			return data.Ki % upperLimit;
 		}
 
 		public ulong RandomRange(ChannelID id, ulong lowerLimit, ulong upperLimit)
@@ -273,8 +268,7 @@ namespace Fensavex.Framework.Core
 
 			data.Ki = GetNextKi(data.Ki);
 			// Result lies in [lower, upper); e.g. lower 10, upper 15 gives 10 to 14.
-			ulong result = (data.Ki % (upperLimit - lowerLimit)) + lowerLimit;
-			return result;
+			return (data.Ki % (upperLimit - lowerLimit)) + lowerLimit;
 		}
 
 		public ulong GetRandomSeed(ChannelID id)
@@ -314,8 +308,7 @@ namespace Fensavex.Framework.Core
 		#region Private Helpers
 		protected ulong GetArraySize(ulong lowerLimit, ulong upperLimit)
 		{
-			ulong count = upperLimit - lowerLimit;
-			return count;
+			return upperLimit - lowerLimit;
 		}
 
 
