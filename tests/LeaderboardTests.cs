@@ -254,13 +254,13 @@ namespace Fensavex.Tests
         {
             ILeaderboardService boards = _game.Service<ILeaderboardService>();
             DateTime now = DateTime.Now;
-            Assert.False(boards.GetLeaderboardById(1).ExpireConroller.IsExpired(DateTime.MinValue));
-            Assert.False(boards.GetLeaderboardById(2).ExpireConroller.IsExpired(now));
-            Assert.True(boards.GetLeaderboardById(2).ExpireConroller.IsExpired(now.AddDays(-8)));
-            Assert.False(boards.GetLeaderboardById(3).ExpireConroller.IsExpired(new DateTime(now.Year, now.Month, 1)));
-            Assert.True(boards.GetLeaderboardById(3).ExpireConroller.IsExpired(new DateTime(now.Year - 1, now.Month, 28)));
-            Assert.False(boards.GetLeaderboardById(4).ExpireConroller.IsExpired(new DateTime(now.Year, 1, 1)));
-            Assert.True(boards.GetLeaderboardById(4).ExpireConroller.IsExpired(new DateTime(now.Year - 1, 12, 31)));
+            Assert.False(boards.GetLeaderboardById(1).ExpireController.IsExpired(DateTime.MinValue));
+            Assert.False(boards.GetLeaderboardById(2).ExpireController.IsExpired(now));
+            Assert.True(boards.GetLeaderboardById(2).ExpireController.IsExpired(now.AddDays(-8)));
+            Assert.False(boards.GetLeaderboardById(3).ExpireController.IsExpired(new DateTime(now.Year, now.Month, 1)));
+            Assert.True(boards.GetLeaderboardById(3).ExpireController.IsExpired(new DateTime(now.Year - 1, now.Month, 28)));
+            Assert.False(boards.GetLeaderboardById(4).ExpireController.IsExpired(new DateTime(now.Year, 1, 1)));
+            Assert.True(boards.GetLeaderboardById(4).ExpireController.IsExpired(new DateTime(now.Year - 1, 12, 31)));
         }
 
         [Fact]

@@ -164,7 +164,7 @@ namespace Fensavex.Framework.Core.Leaderboards
                     records = new LeaderboardRecord[0];
                 }
 
-                bool expired = _leaderboards[leaderboardId].ExpireConroller.IsExpired(lastResetDate);
+                bool expired = _leaderboards[leaderboardId].ExpireController.IsExpired(lastResetDate);
 
                 if (expired)
                 {

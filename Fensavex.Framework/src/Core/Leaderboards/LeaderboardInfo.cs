@@ -7,7 +7,7 @@ namespace Fensavex.Framework.Core.Leaderboards
     {
         #region Fields
         int _id;
-        ILeaderboardExpireController _expireConroller;
+        ILeaderboardExpireController _expireController;
         int _maxNumberOfRows;
         #endregion
 
@@ -16,9 +16,9 @@ namespace Fensavex.Framework.Core.Leaderboards
             get { return _id; }
         }
 
-        public ILeaderboardExpireController ExpireConroller
+        public ILeaderboardExpireController ExpireController
         {
-            get { return _expireConroller; }
+            get { return _expireController; }
         }
 
         public int MaxNumberOfRows
@@ -29,7 +29,7 @@ namespace Fensavex.Framework.Core.Leaderboards
         public LeaderboardInfo(int id, ILeaderboardExpireController expController, int maxNumberOfRows)
         {
             _id = id;
-            _expireConroller = expController;
+            _expireController = expController;
             _maxNumberOfRows = maxNumberOfRows;
         }
 
