@@ -351,8 +351,8 @@ namespace Fensavex.Framework.Core.Leaderboards
             es.Subscribe(MatchMakingEvent.NetworkGamerLeft, this, new EventDelegate(OnLobbyPlayerLeft));
 
             es.Subscribe(LeaderboardEvent.Leaderboard_Synchronization_Initiate, this, new EventDelegate(OnSynchronizationInitiate));
-            es.Subscribe(LeaderboardEvent.Leaderboard_Synchronization_DataNeeded, this, new EventDelegate(OnSincronizationDataNeeded));
-            es.Subscribe(LeaderboardEvent.Leaderboard_Synchronization_DataUpdate, this, new EventDelegate(OnSyncronationDataReady));
+            es.Subscribe(LeaderboardEvent.Leaderboard_Synchronization_DataNeeded, this, new EventDelegate(OnSynchronizationDataNeeded));
+            es.Subscribe(LeaderboardEvent.Leaderboard_Synchronization_DataUpdate, this, new EventDelegate(OnSynchronizationDataReady));
         }
 
         private void UnsubscribeFromEvents()
@@ -499,11 +499,11 @@ namespace Fensavex.Framework.Core.Leaderboards
         {
             NetworkMessageEventArgs netArgs = 
                 (NetworkMessageEventArgs)eventArgs;
-            ProcessInitiateSyncronizationRequest(netArgs.From, netArgs.To, 
+            ProcessInitiateSynchronizationRequest(netArgs.From, netArgs.To, 
                 (LeaderboardSyncInitiateArgs)netArgs.Args);
         }
 
-        private void ProcessInitiateSyncronizationRequest(IPlayer from, IPlayer to, 
+        private void ProcessInitiateSynchronizationRequest(IPlayer from, IPlayer to, 
             LeaderboardSyncInitiateArgs args)
         {
             if (!((to as ILivePlayer).LiveGamer as NetworkGamer).IsLocal)
@@ -570,7 +570,7 @@ namespace Fensavex.Framework.Core.Leaderboards
             }
         }
 
-        private void OnSyncronationDataReady(EventID eventID, object sender, EventComponentArgs eventArgs)
+        private void OnSynchronizationDataReady(EventID eventID, object sender, EventComponentArgs eventArgs)
         {
             NetworkMessageEventArgs netArgs =
                 (NetworkMessageEventArgs)eventArgs;
@@ -641,7 +641,7 @@ namespace Fensavex.Framework.Core.Leaderboards
         /// <param name="eventID"></param>
         /// <param name="sender"></param>
         /// <param name="eventArgs"></param>
-        private void OnSincronizationDataNeeded(EventID eventID, object sender, EventComponentArgs eventArgs)
+        private void OnSynchronizationDataNeeded(EventID eventID, object sender, EventComponentArgs eventArgs)
         {
             NetworkMessageEventArgs netArgs =
                 (NetworkMessageEventArgs)eventArgs;
