@@ -548,23 +548,23 @@ namespace Fensavex.Framework.Core.Leaderboards
             {
                 foreach (int leaderboardID in dataSync.Records.Keys)
                 {
-                    List<string> records = new List<string>(8);
+                    List<string> neededGamerTags = new List<string>(8);
                     List<LeaderboardRecord> recordsForSending = new List<LeaderboardRecord>(8);
-                    LeaderboardSyncRecord[] gamerTags = (LeaderboardSyncRecord[])dataSync.Records[leaderboardID];
-                    for (int i = 0; i < gamerTags.Length; ++i)
+                    LeaderboardSyncRecord[] syncRecords = (LeaderboardSyncRecord[])dataSync.Records[leaderboardID];
+                    for (int i = 0; i < syncRecords.Length; ++i)
                     {
                         //if request
-                        if (dataSrc.ReviseRecord(leaderboardID, gamerTags[i], ref recordsForSending) == TimeReviseAction.Request)
+                        if (dataSrc.ReviseRecord(leaderboardID, syncRecords[i], ref recordsForSending) == TimeReviseAction.Request)
                         {
                             //add it to recordswithout data
-                            records.Add(gamerTags[i].GamerTag);
+                            neededGamerTags.Add(syncRecords[i].GamerTag);
                         }
                     }
                     
-                    dataSrc.ExpandRecordsForSending(leaderboardID, gamerTags, ref recordsForSending);
+                    dataSrc.ExpandRecordsForSending(leaderboardID, syncRecords, ref recordsForSending);
                     
                     //prepare messages
-                    dataNeededArgs.Records.Add(leaderboardID, records.ToArray());
+                    dataNeededArgs.Records.Add(leaderboardID, neededGamerTags.ToArray());
                     dataReadyArgs.Records.Add(leaderboardID, recordsForSending.ToArray());
                 }
             }
