@@ -612,17 +612,17 @@ namespace Fensavex.Framework.Core.Leaderboards
                     {
                         if (!(to.Name == newRecords[i].GamerTag))//!!!притворство, мне стыдно за этот код!!! но единственный способ разобраться с ремонтом это бифпробелс...
                         {
-                            bool newRecord = false;
+                            bool replaced = false;
                             for (int j = 0; j < oldRecordsCount; ++j)
                             {
                                 if (records[j].GamerTag == newRecords[i].GamerTag)
                                 {
                                     records[j] = newRecords[i];
-                                    newRecord = true;
+                                    replaced = true;
                                     break;
                                 }
                             }
-                            if (!newRecord)
+                            if (!replaced)
                             {
                                 records.Add(newRecords[i]);
                             }
