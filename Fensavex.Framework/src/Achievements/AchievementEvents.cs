@@ -39,10 +39,10 @@ namespace Fensavex.Framework.Achievements
 
         protected PlayerIndex _playerIndex;
 
-        public AchievementAwardedEventArgs(PlayerIndex playerIndex, uint ahievementID)
+        public AchievementAwardedEventArgs(PlayerIndex playerIndex, uint achievementID)
         {
             _playerIndex = playerIndex;
-            _achievementID = ahievementID;
+            _achievementID = achievementID;
         }
 
         public uint AchievementID

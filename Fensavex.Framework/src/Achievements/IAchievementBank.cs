@@ -24,9 +24,9 @@ namespace Fensavex.Framework.Achievements
         /// <summary>
         /// Return date of award achievement for specific gamer.
         /// </summary>
-        /// <param name="ahievementID">Achievement identifier</param>
+        /// <param name="achievementID">Achievement identifier</param>
         /// <param name="playerIndex">Achievement owner index</param>
-        DateTime GetAchievementDateAward(UInt32 ahievementID, PlayerIndex playerIndex);
+        DateTime GetAchievementDateAward(UInt32 achievementID, PlayerIndex playerIndex);
 
         /// <summary>
         /// Find achievement description index
