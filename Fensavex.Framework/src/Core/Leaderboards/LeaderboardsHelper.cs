@@ -50,8 +50,7 @@ namespace Fensavex.Framework.Core.Leaderboards
             ILeaderboardExpireController expController = (ILeaderboardExpireController)Activator.CreateInstance(expControllerType);
             int numberOfRows = int.Parse(xml.SelectNodes(_numRows)[0].InnerText);
 
-            LeaderboardInfo info = new LeaderboardInfo(id, expController, numberOfRows);
-            return info;
+            return new LeaderboardInfo(id, expController, numberOfRows);
         }
         #endregion
     }
