@@ -32,8 +32,7 @@ namespace Fensavex.Framework.Achievements {
             for (int i = 0; i < rootNode.ChildNodes.Count; i++) {
                 XmlNode node = rootNode.ChildNodes[i];
                 if (_Achievement == node.Name) {
-                    AchievementDescription description = LoadAchievementDescription(node);
-                    list.Add(description);
+                    list.Add(LoadAchievementDescription(node));
                 }
             }
         }
