@@ -164,7 +164,7 @@ namespace Fensavex.Framework.Core.Leaderboards
                     records = new LeaderboardRecord[0];
                 }
 
-                bool expired = _leaderboards[leaderboardId].ExpireConroller.IsExpired(lastResetDate);
+                bool expired = _leaderboards[leaderboardId].ExpireController.IsExpired(lastResetDate);
 
                 if (expired)
                 {
@@ -351,8 +351,8 @@ namespace Fensavex.Framework.Core.Leaderboards
             es.Subscribe(MatchMakingEvent.NetworkGamerLeft, this, new EventDelegate(OnLobbyPlayerLeft));
 
             es.Subscribe(LeaderboardEvent.Leaderboard_Synchronization_Initiate, this, new EventDelegate(OnSynchronizationInitiate));
-            es.Subscribe(LeaderboardEvent.Leaderboard_Synchronization_DataNeeded, this, new EventDelegate(OnSincronizationDataNeeded));
-            es.Subscribe(LeaderboardEvent.Leaderboard_Synchronization_DataUpdate, this, new EventDelegate(OnSyncronationDataReady));
+            es.Subscribe(LeaderboardEvent.Leaderboard_Synchronization_DataNeeded, this, new EventDelegate(OnSynchronizationDataNeeded));
+            es.Subscribe(LeaderboardEvent.Leaderboard_Synchronization_DataUpdate, this, new EventDelegate(OnSynchronizationDataReady));
         }
 
         private void UnsubscribeFromEvents()
@@ -499,11 +499,11 @@ namespace Fensavex.Framework.Core.Leaderboards
         {
             NetworkMessageEventArgs netArgs = 
                 (NetworkMessageEventArgs)eventArgs;
-            ProcessInitiateSyncronizationRequest(netArgs.From, netArgs.To, 
+            ProcessInitiateSynchronizationRequest(netArgs.From, netArgs.To, 
                 (LeaderboardSyncInitiateArgs)netArgs.Args);
         }
 
-        private void ProcessInitiateSyncronizationRequest(IPlayer from, IPlayer to, 
+        private void ProcessInitiateSynchronizationRequest(IPlayer from, IPlayer to, 
             LeaderboardSyncInitiateArgs args)
         {
             if (!((to as ILivePlayer).LiveGamer as NetworkGamer).IsLocal)
@@ -548,29 +548,29 @@ namespace Fensavex.Framework.Core.Leaderboards
             {
                 foreach (int leaderboardID in dataSync.Records.Keys)
                 {
-                    List<string> records = new List<string>(8);
+                    List<string> neededGamerTags = new List<string>(8);
                     List<LeaderboardRecord> recordsForSending = new List<LeaderboardRecord>(8);
-                    LeaderboardSyncRecord[] gamerTags = (LeaderboardSyncRecord[])dataSync.Records[leaderboardID];
-                    for (int i = 0; i < gamerTags.Length; ++i)
+                    LeaderboardSyncRecord[] syncRecords = (LeaderboardSyncRecord[])dataSync.Records[leaderboardID];
+                    for (int i = 0; i < syncRecords.Length; ++i)
                     {
                         //if request
-                        if (dataSrc.ReviseRecord(leaderboardID, gamerTags[i], ref recordsForSending) == TimeReviseAction.Request)
+                        if (dataSrc.ReviseRecord(leaderboardID, syncRecords[i], ref recordsForSending) == TimeReviseAction.Request)
                         {
                             //add it to recordswithout data
-                            records.Add(gamerTags[i].GamerTag);
+                            neededGamerTags.Add(syncRecords[i].GamerTag);
                         }
                     }
                     
-                    dataSrc.ExpandRecordsForSending(leaderboardID, gamerTags, ref recordsForSending);
+                    dataSrc.ExpandRecordsForSending(leaderboardID, syncRecords, ref recordsForSending);
                     
                     //prepare messages
-                    dataNeededArgs.Records.Add(leaderboardID, records.ToArray());
+                    dataNeededArgs.Records.Add(leaderboardID, neededGamerTags.ToArray());
                     dataReadyArgs.Records.Add(leaderboardID, recordsForSending.ToArray());
                 }
             }
         }
 
-        private void OnSyncronationDataReady(EventID eventID, object sender, EventComponentArgs eventArgs)
+        private void OnSynchronizationDataReady(EventID eventID, object sender, EventComponentArgs eventArgs)
         {
             NetworkMessageEventArgs netArgs =
                 (NetworkMessageEventArgs)eventArgs;
@@ -612,17 +612,17 @@ namespace Fensavex.Framework.Core.Leaderboards
                     {
                         if (!(to.Name == newRecords[i].GamerTag))//!!!притворство, мне стыдно за этот код!!! но единственный способ разобраться с ремонтом это бифпробелс...
                         {
-                            bool newRecord = false;
+                            bool replaced = false;
                             for (int j = 0; j < oldRecordsCount; ++j)
                             {
                                 if (records[j].GamerTag == newRecords[i].GamerTag)
                                 {
                                     records[j] = newRecords[i];
-                                    newRecord = true;
+                                    replaced = true;
                                     break;
                                 }
                             }
-                            if (!newRecord)
+                            if (!replaced)
                             {
                                 records.Add(newRecords[i]);
                             }
@@ -641,7 +641,7 @@ namespace Fensavex.Framework.Core.Leaderboards
         /// <param name="eventID"></param>
         /// <param name="sender"></param>
         /// <param name="eventArgs"></param>
-        private void OnSincronizationDataNeeded(EventID eventID, object sender, EventComponentArgs eventArgs)
+        private void OnSynchronizationDataNeeded(EventID eventID, object sender, EventComponentArgs eventArgs)
         {
             NetworkMessageEventArgs netArgs =
                 (NetworkMessageEventArgs)eventArgs;
