@@ -12,7 +12,7 @@ namespace Fensavex.Framework.Animation
   public class AnimationBuilder
   {
     #region Built-in types
-    private enum AnimationBulderState
+    private enum AnimationBuilderState
     {
       None,
       Ready,
@@ -24,7 +24,7 @@ namespace Fensavex.Framework.Animation
     #region Constructors
     public AnimationBuilder()
     {
-      _state = AnimationBulderState.Ready;
+      _state = AnimationBuilderState.Ready;
       _framesPerSecond = 0;
       _keyframes = new List<KeyFrame>();
       _params = new List<AnimationParam>();
@@ -35,19 +35,19 @@ namespace Fensavex.Framework.Animation
     public void BeginTimeline(int framesPerSecond)
     {
       // A previous timeline must be ended before a new one can begin.
-      if (AnimationBulderState.Ready != _state)
+      if (AnimationBuilderState.Ready != _state)
       {
         // builder is not ready to start new timeline
         throw new InvalidOperationException();
       }
 
       _framesPerSecond = framesPerSecond;
-      _state = AnimationBulderState.TimelineStarted;
+      _state = AnimationBuilderState.TimelineStarted;
     }
 
     public AnimationTimeline EndTimeline(bool finalize)
     {
-      if (AnimationBulderState.TimelineStarted != _state)
+      if (AnimationBuilderState.TimelineStarted != _state)
       {
         // no timeline is actually started
         throw new InvalidOperationException();
@@ -56,7 +56,7 @@ namespace Fensavex.Framework.Animation
       // The timeline gets a copy of the frames, so later Clear calls do not alter it.
       KeyFrame[] keyFrameArray = _keyframes.ToArray();
       AnimationTimeline timeline = new AnimationTimeline(keyFrameArray, _framesPerSecond);
-      _state = AnimationBulderState.Ready;
+      _state = AnimationBuilderState.Ready;
 
       // With finalize set to false the keyframes are kept, so the next timeline begins with these
       // frames already in place.
@@ -86,14 +86,14 @@ namespace Fensavex.Framework.Animation
     /// </summary>
     public void BeginFrame(string frameName, int frameNumber, AnimationFrameType frameType, int gotoFrame)
     {
-      if (AnimationBulderState.TimelineStarted != _state)
+      if (AnimationBuilderState.TimelineStarted != _state)
       {
         // timeline is not started
         throw new InvalidOperationException();
       }
 
       // change state
-      _state = AnimationBulderState.FrameStarted;
+      _state = AnimationBuilderState.FrameStarted;
       _currentFrame = new KeyFrame();
       _currentFrame.Name = frameName;
       _currentFrame.FrameNumber = frameNumber;
@@ -103,7 +103,7 @@ namespace Fensavex.Framework.Animation
 
     public void EndFrame()
     {
-      if (AnimationBulderState.FrameStarted != _state)
+      if (AnimationBuilderState.FrameStarted != _state)
       {
         // frame is not started
         throw new InvalidOperationException();
@@ -114,7 +114,7 @@ namespace Fensavex.Framework.Animation
       _keyframes.Add(_currentFrame);
       _currentFrame = null;
       _params.Clear();
-      _state = AnimationBulderState.TimelineStarted;
+      _state = AnimationBuilderState.TimelineStarted;
     }
 
     /// <summary>
@@ -122,7 +122,7 @@ namespace Fensavex.Framework.Animation
     /// </summary>
     public void AddProperty(string propertyName, object propertyValue, AnimInterpolationType interpolationType)
     {
-      if (AnimationBulderState.FrameStarted != _state)
+      if (AnimationBuilderState.FrameStarted != _state)
       {
         // frame is not started
         throw new InvalidOperationException();
@@ -134,7 +134,7 @@ namespace Fensavex.Framework.Animation
     #endregion
 
     #region Private mebers
-    private AnimationBulderState _state;
+    private AnimationBuilderState _state;
     private int _framesPerSecond;
     private List<KeyFrame> _keyframes;
     private List<AnimationParam> _params;
