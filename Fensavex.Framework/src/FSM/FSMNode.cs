@@ -88,9 +88,9 @@ namespace Fensavex.Framework.FSM {
                 for (int i = 0; i < arrayLength; i++) {
                 
                     if (_children[i].Condition != null) {
-                        bool isColditionMet = _children[i].Condition(out context);
+                        bool isConditionMet = _children[i].Condition(out context);
 
-                        if (isColditionMet) {
+                        if (isConditionMet) {
                             return _children[i].NextNode;  
                         }
                     }
