@@ -106,7 +106,7 @@ namespace Fensavex.Framework.FSM
                     string methodName;
                     if(condition != null)
                     {
-                        bool invocationTarget = ParseInvocatonTarget(condition.Value, out variable, out methodName);
+                        bool invocationTarget = ParseInvocationTarget(condition.Value, out variable, out methodName);
                         if(!invocationTarget)
                         {
                             throw new Exception();
@@ -135,8 +135,8 @@ namespace Fensavex.Framework.FSM
             Type type = GetNodeType(node);
             string nodeID = GetNodeID(node);
 
-            string variable1,variable2,variable3;
-            string method1, method2, method3;
+            string activityVariable,enterVariable,leaveVariable;
+            string activityMethod, enterMethod, leaveMethod;
             XmlAttribute activity = node.Attributes["activity"];
             XmlAttribute onEnter = node.Attributes["onEnter"];
             XmlAttribute onLeave = node.Attributes["onLeave"];
@@ -149,9 +149,9 @@ namespace Fensavex.Framework.FSM
             }
             else
             {
-                bool pactiv = ParseInvocatonTarget(activity.Value,out variable1,out method1);
-                bool penter = ParseInvocatonTarget(onEnter.Value,out variable2,out method2);
-                bool pleave = ParseInvocatonTarget(onLeave.Value,out variable3,out method3);
+                bool pactiv = ParseInvocationTarget(activity.Value,out activityVariable,out activityMethod);
+                bool penter = ParseInvocationTarget(onEnter.Value,out enterVariable,out enterMethod);
+                bool pleave = ParseInvocationTarget(onLeave.Value,out leaveVariable,out leaveMethod);
 
                 if(!pactiv || !penter || !pleave)
                 {
@@ -159,11 +159,11 @@ namespace Fensavex.Framework.FSM
                 }
             }
             ActivityFsmDelegate activityCallback =
-                (ActivityFsmDelegate)GetMethodDelegate(variable1,method1,typeof(ActivityFsmDelegate));
+                (ActivityFsmDelegate)GetMethodDelegate(activityVariable,activityMethod,typeof(ActivityFsmDelegate));
             EnterStateFsmDelegate entryCallback =
-                (EnterStateFsmDelegate)GetMethodDelegate(variable2,method2,typeof(EnterStateFsmDelegate));
+                (EnterStateFsmDelegate)GetMethodDelegate(enterVariable,enterMethod,typeof(EnterStateFsmDelegate));
             LeaveStateFsmDelegate leaveCallback =
-                (LeaveStateFsmDelegate)GetMethodDelegate(variable3,method3,typeof(LeaveStateFsmDelegate));
+                (LeaveStateFsmDelegate)GetMethodDelegate(leaveVariable,leaveMethod,typeof(LeaveStateFsmDelegate));
 
 
             FSMNode fsmNode = new FSMNode(nodeID, fsm, activityCallback, entryCallback, leaveCallback);
@@ -191,7 +191,7 @@ namespace Fensavex.Framework.FSM
         /// Accepts exactly one dot: "player.Run" gives ("player", "Run"), while "Run" or "a.b.c"
         /// give false and two nulls.
         /// </summary>
-        private bool ParseInvocatonTarget(string attributeValue, out string variable, out string methodName)
+        private bool ParseInvocationTarget(string attributeValue, out string variable, out string methodName)
         {
             variable = null;
             methodName = null;
