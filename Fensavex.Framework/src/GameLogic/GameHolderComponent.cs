@@ -71,7 +71,6 @@ namespace Fensavex.Framework.GameLogic
                 // A new game always starts unfrozen, replacing any earlier game without
                 // terminating it.
                 _isFreezed = false;
-                DateTime start = DateTime.Now;
 
                 string fsmXmlContent = _fileService.ReadAsString(((GameHolderCreateGameArgs)args).FsmXmlPath);
                 GameScheme scheme = new GameScheme();
@@ -81,8 +80,6 @@ namespace Fensavex.Framework.GameLogic
                 scheme.RegisterLoader(new FSMNodeLoader(scheme));
 
                 scheme.Load(fsmXmlContent);
-                DateTime end = DateTime.Now;
-                TimeSpan span = end - start;
 
                 // If the root object is not an IFensavexGame this is null and GameCreated reports
                 // false.
