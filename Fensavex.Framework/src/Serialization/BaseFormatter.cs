@@ -252,27 +252,27 @@ namespace Fensavex.Framework.Serialization
                     }
                 case (TypeCode.Int16):
                     {
-                        result = (Int16)reader.ReadInt16();
+                        result = reader.ReadInt16();
                         break;
                     }
                 case (TypeCode.Int32):
                     {
-                        result = (Int32)reader.ReadInt32();
+                        result = reader.ReadInt32();
                         break;
                     }
                 case (TypeCode.Int64):
                     {
-                        result = (Int64)reader.ReadInt64();
+                        result = reader.ReadInt64();
                         break;
                     }
                 case (TypeCode.SByte):
                     {
-                        result = (SByte)reader.ReadSByte();
+                        result = reader.ReadSByte();
                         break;
                     }
                 case (TypeCode.Single):
                     {
-                        result = (Single)reader.ReadSingle();
+                        result = reader.ReadSingle();
                         break;
                     }
                 case (TypeCode.String):
@@ -282,17 +282,17 @@ namespace Fensavex.Framework.Serialization
                     }
                 case (TypeCode.UInt16):
                     {
-                        result = (UInt16)reader.ReadUInt16();
+                        result = reader.ReadUInt16();
                         break;
                     }
                 case (TypeCode.UInt32):
                     {
-                        result = (UInt32)reader.ReadUInt32();
+                        result = reader.ReadUInt32();
                         break;
                     }
                 case (TypeCode.UInt64):
                     {
-                        result = (UInt64)reader.ReadUInt64();
+                        result = reader.ReadUInt64();
                         break;
                     }
                 default:

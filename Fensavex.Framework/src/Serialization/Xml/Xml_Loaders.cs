@@ -186,14 +186,14 @@ namespace Fensavex.Framework.Serialization.Xml
 
     /// <summary>
     /// The inner text names the enum member; EnumReadHelper resolves it to a boxed value, which is
-    /// cast to object again before binding.
+    /// bound to the property of the same name.
     /// </summary>
     public class EnumPropertyLoader : INodeLoader, INodeParser
     {
         public object LoadNode(object parentObj, XmlNode node, NodeLoadingContext context )
         {
             object enumVal = EnumReadHelper.GetEnumMemberValue(node.InnerText);
-            PropertyHelper.SetProperty(node.Name, (object)enumVal, parentObj);
+            PropertyHelper.SetProperty(node.Name, enumVal, parentObj);
 
             return parentObj;
         }
