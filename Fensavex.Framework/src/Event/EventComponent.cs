@@ -167,7 +167,7 @@ namespace Fensavex.Framework.Event
                             while (enumerator.MoveNext())
                             {
 
-                                KeyValuePair<EventID, List<EventListenerEntry>> pair = (KeyValuePair<EventID, List<EventListenerEntry>>)enumerator.Current;
+                                KeyValuePair<EventID, List<EventListenerEntry>> pair = enumerator.Current;
                                 pair.Value.RemoveAll(entry.RemovePredicate);
                             }
                         }
