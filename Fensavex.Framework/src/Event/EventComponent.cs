@@ -112,10 +112,10 @@ namespace Fensavex.Framework.Event
             {
                 lock (_listeners)
                 {
-                    int removeListEntryCount = _listenersToAdd.Count;
+                    int addListEntryCount = _listenersToAdd.Count;
                     // Duplicate subscriptions are not merged; the same owner and callback added
                     // twice is called twice.
-                    for (int i = 0; i < removeListEntryCount; i++)
+                    for (int i = 0; i < addListEntryCount; i++)
                     {
                         EventSubscribeUnsubscribeItem entry = _listenersToAdd[i];
                         List<EventListenerEntry> eventListenerList = null;
