@@ -109,10 +109,9 @@ namespace Fensavex.Framework.Serialization
             {
                 writer.Write(false);
                 Type type = obj.GetType();
-                Type base_array_type = typeof(Array);
                 // Every array type shares one registered entry under System.Array, so a single
                 // formatter handles all arrays.
-                SerializableTypeEntry typeEntry = typeRegistrar.FindSerializableTypeByType(type.IsArray ? base_array_type : type);
+                SerializableTypeEntry typeEntry = typeRegistrar.FindSerializableTypeByType(type.IsArray ? typeof(Array) : type);
                 if (typeEntry == null)
                 {
                     throw new Exception();

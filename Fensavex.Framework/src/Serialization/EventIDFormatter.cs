@@ -18,8 +18,7 @@ namespace Fensavex.Framework.Serialization
 			int id = reader.ReadInt32();
 			// Resolves the ID to the cached EventID instance, so reading works only after the IDs
 			// are registered in the cache.
-			EventID evtID = EventIDCache.GetEventIDByID(id);
-			return evtID;
+			return EventIDCache.GetEventIDByID(id);
 		}
 	}
 }

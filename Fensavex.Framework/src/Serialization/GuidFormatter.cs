@@ -27,8 +27,7 @@ namespace Fensavex.Framework.Serialization
         /// <returns>A deserialized Guid object.</returns>
         public override object ReadObjectData(BinaryReader reader)
         {
-            Guid guid = new Guid(reader.ReadBytes(16));
-            return guid;
+            return new Guid(reader.ReadBytes(16));
         }
     }//class GuidFormatter
 }

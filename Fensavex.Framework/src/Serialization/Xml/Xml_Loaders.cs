@@ -32,9 +32,7 @@ namespace Fensavex.Framework.Serialization.Xml
         /// </summary>
         public object ParseNode( XmlNode node, NodeLoadingContext context )
         {
-        	Int64 val = Convert.ToInt64( node.InnerText );
-        	
-        	return val;
+        	return Convert.ToInt64( node.InnerText );
         }
 
     }
