@@ -51,9 +51,7 @@ namespace Fensavex.Framework.Event
         public EventCacheEntry Peek()
         {
             int lastIndex = _messageCache.Count - 1;
-            EventCacheEntry entry = (EventCacheEntry)_messageCache[lastIndex];
-
-            return entry;
+            return (EventCacheEntry)_messageCache[lastIndex];
         }
 
         public EventCacheEntry Get()
@@ -78,9 +76,7 @@ namespace Fensavex.Framework.Event
                 throw new ArgumentOutOfRangeException( "index" );
             }
 
-            EventCacheEntry entry = (EventCacheEntry)_messageCache[index];
-
-            return entry;
+            return (EventCacheEntry)_messageCache[index];
         }
 
         public EventCacheEntry GetAt( int index )

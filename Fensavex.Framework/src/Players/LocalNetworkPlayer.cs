@@ -143,8 +143,7 @@ namespace Fensavex.Framework.Players
         {
             get
             {
-                SignedInGamer gamer = _gamer.SignedInGamer;
-                return gamer.Avatar;
+                return _gamer.SignedInGamer.Avatar;
             }
             // Assignments are ignored; the value always comes from the signed-in gamer.
             set
