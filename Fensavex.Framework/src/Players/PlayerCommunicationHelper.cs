@@ -12,7 +12,7 @@ namespace Fensavex.Framework.Players {
         /// <param name="from">From player.</param>
         /// <param name="eventID">The event ID.</param>
         /// <param name="args">Arguments to attach to the event.</param>
-        public static void SendEventLocaly(IPlayer from, EventID eventID, EventComponentArgs args) {
+        public static void SendEventLocally(IPlayer from, EventID eventID, EventComponentArgs args) {
             // Posts on the local event service with the player as sender.
             IEventService eventService = (IEventService)GameServiceHelper.GetService(typeof(IEventService));
             eventService.PostEvent(eventID, from, args);
