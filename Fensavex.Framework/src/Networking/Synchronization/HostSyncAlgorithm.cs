@@ -526,7 +526,7 @@ namespace Fensavex.Framework.Networking.Synchronization
 
                 // A fresh ID each round lets late responses from the earlier round be told apart
                 // and ignored.
-                _hostContextID = (uint)_idGen.Generate();
+                _hostContextID = _idGen.Generate();
                 /// notify listeners that Host started sync operation
                 SyncAlgorithmHelper.AdvertiseSyncStarted(_eventService, _hostContextID, this);
 
