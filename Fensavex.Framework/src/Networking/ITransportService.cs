@@ -10,6 +10,6 @@ namespace Fensavex.Framework.Networking
 	{
 		void SendTo(LocalNetworkGamer sender, NetworkGamer gamer, object data, SendDataOptions options);
 
-		void RecieveFrom(LocalNetworkPlayer player, LocalNetworkGamer reciever);
+		void ReceiveFrom(LocalNetworkPlayer player, LocalNetworkGamer receiver);
 	}
 }

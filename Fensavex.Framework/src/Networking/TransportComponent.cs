@@ -157,13 +157,13 @@ namespace Fensavex.Framework.Networking
             throw new ArgumentException("options");
         }
 
-        public void RecieveFrom(LocalNetworkPlayer player, LocalNetworkGamer reciever)
+        public void ReceiveFrom(LocalNetworkPlayer player, LocalNetworkGamer receiver)
         {
             // Drains every waiting packet for this local gamer in a single call.
-            while (reciever.IsDataAvailable)
+            while (receiver.IsDataAvailable)
             {
                 NetworkGamer gamer = null;
-                reciever.ReceiveData(_packetReader, out gamer);
+                receiver.ReceiveData(_packetReader, out gamer);
 
                 // One packet can hold several objects, because the sending side wrote a whole list
                 // into one writer.

@@ -61,7 +61,7 @@ namespace Fensavex.Framework.Players
         {
             if (_gamer.IsDataAvailable)
             {
-                _transportService.RecieveFrom(this, _gamer);
+                _transportService.ReceiveFrom(this, _gamer);
             }
         }
 
