@@ -10,7 +10,7 @@ namespace Fensavex.Framework.Networking
 	/// </summary>
 	public interface IMatchMaking
 	{
-		void CreateSession(NetworkSessionType sessionType, List<SignedInGamer> localPlayerIndices, int maxPlayers, int privateSlots, bool allowHostMigration, bool allowJoingInProgress, object dataRules, IMatchMakingHelper helper);
+		void CreateSession(NetworkSessionType sessionType, List<SignedInGamer> localGamers, int maxPlayers, int privateSlots, bool allowHostMigration, bool allowJoinInProgress, object dataRules, IMatchMakingHelper helper);
 
 		void LeaveSession();
 

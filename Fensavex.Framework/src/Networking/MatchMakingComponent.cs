@@ -99,7 +99,7 @@ namespace Fensavex.Framework.Networking
         /// Host migration and join-in-progress are stored now and applied once the session exists,
         /// since they are session properties rather than create arguments.
         /// </summary>
-        public void CreateSession(NetworkSessionType sessionType, List<SignedInGamer> localPlayerIndices, int maxPlayers, int privateSlots, bool allowHostMigration, bool allowJoingInProgress, object dataRules, IMatchMakingHelper helper)
+        public void CreateSession(NetworkSessionType sessionType, List<SignedInGamer> localGamers, int maxPlayers, int privateSlots, bool allowHostMigration, bool allowJoinInProgress, object dataRules, IMatchMakingHelper helper)
         {
             if (_liveResult != null) { throw new InvalidOperationException(); }
 
@@ -110,12 +110,12 @@ namespace Fensavex.Framework.Networking
             }
 
             _allowHostMigration = allowHostMigration;
-            _allowJoinInProgress = allowJoingInProgress;
+            _allowJoinInProgress = allowJoinInProgress;
             _dataRules = dataRules;
             
             lock (_liveResultLock)
             {
-                _liveResult = NetworkSession.BeginCreate(sessionType, localPlayerIndices, maxPlayers, privateSlots, properties, new AsyncCallback(CreateCallBack), null);
+                _liveResult = NetworkSession.BeginCreate(sessionType, localGamers, maxPlayers, privateSlots, properties, new AsyncCallback(CreateCallBack), null);
             }
         }
 
