@@ -485,12 +485,12 @@ namespace Fensavex.Framework.Networking
         private void OnAvatarReady(EventID eventID, object sender, EventComponentArgs args)
         {
             NetworkMessageEventArgs typedArgs = (NetworkMessageEventArgs)args;
-            NetworkPlayerAvatarArgs dataRulesArgs = (NetworkPlayerAvatarArgs)typedArgs.Args;
+            NetworkPlayerAvatarArgs avatarArgs = (NetworkPlayerAvatarArgs)typedArgs.Args;
 
             ILivePlayer livePlayer = typedArgs.From as ILivePlayer;
             if (livePlayer != null && !(livePlayer is ILocalPlayer))
             {
-                livePlayer.Avatar = new AvatarDescription(dataRulesArgs.Data);
+                livePlayer.Avatar = new AvatarDescription(avatarArgs.Data);
             }
 
             IEventService eventService = GameServices<IEventService>.GetService();
