@@ -116,13 +116,13 @@ namespace Fensavex.Framework.Networking
                 {
                     // The sender must be a local gamer and the target a network gamer; otherwise
                     // the message is dropped.
-                    Microsoft.Xna.Framework.Net.LocalNetworkGamer tolocal = livefrom.LiveGamer as Microsoft.Xna.Framework.Net.LocalNetworkGamer;
+                    Microsoft.Xna.Framework.Net.LocalNetworkGamer fromlocal = livefrom.LiveGamer as Microsoft.Xna.Framework.Net.LocalNetworkGamer;
                     Microsoft.Xna.Framework.Net.NetworkGamer tonetwork = liveto.LiveGamer as Microsoft.Xna.Framework.Net.NetworkGamer;
-                    if (null != tolocal && null != tonetwork)
+                    if (null != fromlocal && null != tonetwork)
                     {
                         // Reliable and in-order delivery keeps the request and reply steps of a
                         // protocol in sequence.
-                        _transportService.SendTo( tolocal, tonetwork, new NetworkEventPacket( eventID, args ), Microsoft.Xna.Framework.Net.SendDataOptions.Reliable | Microsoft.Xna.Framework.Net.SendDataOptions.InOrder );
+                        _transportService.SendTo( fromlocal, tonetwork, new NetworkEventPacket( eventID, args ), Microsoft.Xna.Framework.Net.SendDataOptions.Reliable | Microsoft.Xna.Framework.Net.SendDataOptions.InOrder );
                     }
                 }
             }
