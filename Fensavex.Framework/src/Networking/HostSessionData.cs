@@ -5,7 +5,7 @@ namespace Fensavex.Framework.Networking
   {
     /// <summary>
     /// The argument order puts host migration before join-in-progress, unlike
-    /// SessionMathmakingParams; swapping them goes unnoticed by the compiler.
+    /// SessionMatchmakingParams; swapping them goes unnoticed by the compiler.
     /// </summary>
     public HostSessionData(int maxPlayers, int privateSlots, bool allowHostMigration,
       bool allowJoinInProgress, object rules, IMatchMakingHelper helper)

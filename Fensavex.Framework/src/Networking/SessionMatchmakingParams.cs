@@ -5,9 +5,9 @@ namespace Fensavex.Framework.Networking
   /// Immutable matchmaking settings; the values are not validated, including whether the private
   /// slots fit within the total count.
   /// </summary>
-  public class SessionMathmakingParams
+  public class SessionMatchmakingParams
   {
-    public SessionMathmakingParams(int totalPlayerCount, int privateSlotCount,
+    public SessionMatchmakingParams(int totalPlayerCount, int privateSlotCount,
       bool allowJoinInProgress, bool allowHostMigration)
     {
       _totalPlayerCount = totalPlayerCount;
