@@ -346,10 +346,10 @@ namespace Fensavex.Framework.UI.Base
         /// Selections are indices held as long; the previous value lets listeners see both ends of
         /// the change.
         /// </summary>
-        public SelectionChangedEventArgs(UIContainer target, long currentSelection, long prevScelection) : base(target)
+        public SelectionChangedEventArgs(UIContainer target, long currentSelection, long prevSelection) : base(target)
         {
             _currentSelection = currentSelection;
-            _prevSelection = prevScelection;
+            _prevSelection = prevSelection;
         }
 
         public long CurrentSelection
