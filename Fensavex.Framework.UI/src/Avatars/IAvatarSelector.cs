@@ -3,106 +3,34 @@ using Microsoft.Xna.Framework.GamerServices;
 namespace Fensavex.Framework.UI.Avatars
 {
     /// <summary>
-    /// Description stays unset until Initialize runs, so Initialize must be called before
-    /// Description is read. Each call rolls a new random avatar.
+    /// Supplies which avatar to show and how its animations start and repeat.
     /// </summary>
-    public class RandomAvatarSelector : IAvatarSelector
+    public interface IAvatarSelector
     {
-        private AvatarDescription _description;
-        private bool _appearFromTeleport;
-        private bool _loopAnimations;
+        #region IAvatarSelector Members
 
-        public AvatarDescription Description { get { return _description; } }
-        public bool AppearFromTeleport { get { return _appearFromTeleport; } }
-        public bool LoopAnimations { get { return _loopAnimations; } }
-
-        public RandomAvatarSelector(bool appearFromTeleport, bool loopAnimations)
+        /// <summary>
+        /// The appearance of the avatar to render.
+        /// </summary>
+        AvatarDescription Description
         {
-            _appearFromTeleport = appearFromTeleport;
-            _loopAnimations = loopAnimations;
+            get;
         }
 
-        public void Initialize()
+        bool AppearFromTeleport
         {
-            _description = AvatarDescription.CreateRandom();
+            get;
         }
+
+        bool LoopAnimations
+        {
+            get;
+        }
+        /// <summary>
+        /// Defines what to do when initializing in the avatar selector
+        /// </summary>
+        void Initialize();
+        #endregion
     }
 
-    /// <summary>
-    /// This is the same as RandomAvatarSelector, except the random avatar is limited to the male
-    /// body type.
-    /// </summary>
-    public class RandomMaleAvatarSelector : IAvatarSelector
-    {
-        private AvatarDescription _description;
-        private bool _appearFromTeleport;
-        private bool _loopAnimations;
-
-        public AvatarDescription Description { get { return _description; } }
-        public bool AppearFromTeleport { get { return _appearFromTeleport; } }
-        public bool LoopAnimations { get { return _loopAnimations; } }
-
-        public RandomMaleAvatarSelector(bool appearFromTeleport, bool loopAnimations)
-        {
-            _appearFromTeleport = appearFromTeleport;
-            _loopAnimations = loopAnimations;
-        }
-
-        public void Initialize()
-        {
-            _description = AvatarDescription.CreateRandom(AvatarBodyType.Male);
-        }
-    }
-
-    /// <summary>
-    /// This is the same as RandomAvatarSelector, except the random avatar is limited to the female
-    /// body type.
-    /// </summary>
-    public class RandomFemaleAvatarSelector : IAvatarSelector
-    {
-        private AvatarDescription _description;
-        private bool _appearFromTeleport;
-        private bool _loopAnimations;
-
-        public AvatarDescription Description { get { return _description; } }
-        public bool AppearFromTeleport { get { return _appearFromTeleport; } }
-        public bool LoopAnimations { get { return _loopAnimations; } }
-        
-        public RandomFemaleAvatarSelector(bool appearFromTeleport, bool loopAnimations)
-        {
-            _appearFromTeleport = appearFromTeleport;
-            _loopAnimations = loopAnimations;
-        }
-
-        public void Initialize()
-        {
-            _description = AvatarDescription.CreateRandom(AvatarBodyType.Female);
-        }
-    }
-
-    /// <summary>
-    /// The description is supplied by the caller and stored unchanged, so Initialize has nothing to
-    /// do.
-    /// </summary>
-    public class KnownAvatarSelector : IAvatarSelector
-    {
-        private AvatarDescription _description;
-        private bool _appearFromTeleport;
-        private bool _loopAnimations;
-
-        public KnownAvatarSelector(AvatarDescription description, bool appearFromTeleport, bool loopAnimations)
-        {
-            _appearFromTeleport = appearFromTeleport;
-            _description = description;
-            _loopAnimations = loopAnimations;
-        }
-
-        public AvatarDescription Description { get { return _description; } }
-        public bool AppearFromTeleport { get { return _appearFromTeleport; } }
-        public bool LoopAnimations { get { return _loopAnimations; } }
-
-        public void Initialize()
-        {
-        }
-    }
 }
