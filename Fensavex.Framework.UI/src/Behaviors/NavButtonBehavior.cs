@@ -33,7 +33,7 @@ namespace Fensavex.Framework.UI.Behaviors
         {
             // The base press event is posted before the navigation event, so handlers see
             // Button_Pressed first.
-            bool instructionBlock = base.OnTrigger(eventID, args);
+            bool handled = base.OnTrigger(eventID, args);
 
             IEventService eventService = (IEventService)GameServiceHelper.GetService(typeof(IEventService));
             // NavigatePath is not checked here, so a button with no path set still posts a
@@ -41,7 +41,7 @@ namespace Fensavex.Framework.UI.Behaviors
             eventService.PostEvent(UILibEvents.Scene_NavigateForward, this,
                 new SceneNavigateForwardEventArgs(NavigatePath, StayVisible, null));
 
-            return instructionBlock;
+            return handled;
         }
 
         public override void SetProperty(string propName, object propValue)
