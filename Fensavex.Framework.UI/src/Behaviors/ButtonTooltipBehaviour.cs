@@ -50,10 +50,10 @@ namespace Fensavex.Framework.UI.Behaviors
                         {
                             container = container.Parent;
                         }
-                        UIScene settingsSceneDef = container as UIScene;
+                        UIScene scene = container as UIScene;
                         // TooltipPath names a control in the same scene, and that control has to
                         // be a UIContainer to receive the text.
-                        UIContainer child = (settingsSceneDef != null) ? settingsSceneDef.FindChildByName(TooltipPath) as UIContainer : null;
+                        UIContainer child = (scene != null) ? scene.FindChildByName(TooltipPath) as UIContainer : null;
                         if (child != null)
                         {
                             // TooltipID is a localization key, not display text.
