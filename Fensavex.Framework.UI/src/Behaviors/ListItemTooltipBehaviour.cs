@@ -45,7 +45,6 @@ namespace Fensavex.Framework.UI.Behaviors
 
                 if (localizationSvc != null && sceneManager != null)
                 {
-                    var Tooltipargs = args as ShowListItemTooltipArgs;
                     UIScene scene = list.Parent as UIScene;
                     // The tooltip is looked up by name in the scene that is the list's direct
                     // parent.
@@ -53,11 +52,11 @@ namespace Fensavex.Framework.UI.Behaviors
 
                     // The selection index must fall inside the data source array; e.g. with 3 ids,
                     // selections 0 to 2 set text and 3 is ignored.
-                    if (tooltip != null && Tooltipargs.Selection >= 0 && Tooltipargs.Selection < _tooltipDataSource.Length)
+                    if (tooltip != null && tooltipArgs.Selection >= 0 && tooltipArgs.Selection < _tooltipDataSource.Length)
                     {
                         // Data source entries are string IDs passed to the localization service,
                         // not display text.
-                        tooltip.Text = localizationSvc.GetStringByID(_tooltipDataSource[Tooltipargs.Selection]);
+                        tooltip.Text = localizationSvc.GetStringByID(_tooltipDataSource[tooltipArgs.Selection]);
                     }
                 }
             }
