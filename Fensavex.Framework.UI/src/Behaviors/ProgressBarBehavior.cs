@@ -328,7 +328,7 @@ using Fensavex.Framework.Event;
       protected void UpdateProgressElementState(UIContainer container, double currentPercents, double prevPercents)
       {
         int currentFrame = PercentsToFrameIndex(currentPercents, container);
-        int  prevFrame = (int) PercentsToFrameIndex(prevPercents, container);
+        int  prevFrame = PercentsToFrameIndex(prevPercents, container);
         
         // A negative index means the container has no timeline or no frames, so it is left
         // unchanged.
@@ -343,7 +343,7 @@ using Fensavex.Framework.Event;
           // current value.
           ClearFramesStatus(container.Timeline);
           
-          AssignFrameType(AnimationFrameType.Hold, (int) currentFrame, container.Timeline);
+          AssignFrameType(AnimationFrameType.Hold, currentFrame, container.Timeline);
           
           int frameIndex = (currentFrame > prevFrame ? prevFrame : currentFrame);
                   
