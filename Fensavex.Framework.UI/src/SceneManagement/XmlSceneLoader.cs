@@ -58,9 +58,6 @@ namespace Fensavex.Framework.UI.SceneManagement
         /// <returns>the root node of the loaded scene </returns>
         public UIScene LoadScene(string path)
 		{
-            // This timestamp and the one taken after patching only feed a duration that is never
-            // returned or stored.
-            DateTime dtTemp = DateTime.Now;
             string sTextBuf = _fileService.ReadAsString(path);
 
             XmlDocument xDoc = new XmlDocument();
@@ -76,9 +73,6 @@ namespace Fensavex.Framework.UI.SceneManagement
 
             // patch the navigation information
             PatchNavigationInfo(uiScene, entireContext);
-
-            DateTime dtTemp2 = DateTime.Now;
-            TimeSpan tsTemp = dtTemp2 - dtTemp;
 
             return uiScene;
 		}
