@@ -104,7 +104,7 @@ namespace Fensavex.Framework.UI.SceneManagement
             // Resets only when a multiplayer game loses Live for an active, undisposed gamer who
             // was previously online; the disposed check comes before reading IsSignedInToLive.
             if (_zoneInfo.TestZone(GameZone.Multiplayer) &&
-                !((Gamer)onlineArgs.Gamer).IsDisposed &&
+                !onlineArgs.Gamer.IsDisposed &&
                 !onlineArgs.Gamer.IsSignedInToLive &&
                 onlineArgs.PreviousStatus &&
                 IsGamerActive(onlineArgs.Gamer))

@@ -202,7 +202,7 @@ namespace Fensavex.Framework.UI.SceneManagement
 				                     
 				_transitionContext = new TransitionContext(fromScene, toScene, 
 				                                           OnForwardTransitionReady, 
-				                                           (object)stayVisible);
+				                                           stayVisible);
 				if (fromScene != null)
 				{
 					if (stayVisible == true)

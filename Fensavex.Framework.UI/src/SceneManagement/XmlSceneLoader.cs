@@ -126,8 +126,7 @@ namespace Fensavex.Framework.UI.SceneManagement
             int childCount = parent.GetChildCount();
             for (int i = 0; i < childCount; ++i)
             {
-                // The child list holds only UIContainers, so the cast never gives null.
-                UIContainer child = parent.GetAt(i) as UIContainer;
+                UIContainer child = parent.GetAt(i);
                 PatchControlID(child);
             }
         }

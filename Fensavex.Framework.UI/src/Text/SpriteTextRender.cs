@@ -157,7 +157,7 @@ namespace Fensavex.Framework.UI.Text
 			// adjust for opacity. design note: the color attribute already has an alpha component,
 			// and it feels clunky to introduce a separate alpha and opacity control. we'll use
 			// alpha for now for simplicity and may redesign the schema for this component later.
-			_color.A = (byte)((float)_opacity * Color.White.R);
+			_color.A = (byte)(_opacity * Color.White.R);
 			_shadowColor.A = _color.A;
 
 			return FillRenderInstance(srs);
