@@ -14,8 +14,6 @@ namespace Fensavex.Framework.UI.SceneManagement
         /// <param name="uiAssemblyPath">The path is only used for loading the assembly.  It is not passed anywhere else</param>
         public static CodeSceneLoader CreateLoader(string uiAssemblyPath, string initializerTypeName, string sceneFactoryTypeName)
         {
-            CodeSceneLoader codeSceneLoader = null;
-
             // load the UI assembly
             _uiAssembly = Assembly.Load(uiAssemblyPath);
             
@@ -31,9 +29,7 @@ namespace Fensavex.Framework.UI.SceneManagement
             // Both types need a public parameterless constructor; the casts throw
             // InvalidCastException if they lack the expected interface.
             ISceneFactory sceneFactory = (ISceneFactory)Activator.CreateInstance(sceneFactoryType);
-            codeSceneLoader = new CodeSceneLoader(sceneFactory);
-
-            return codeSceneLoader;
+            return new CodeSceneLoader(sceneFactory);
         }
     }
 }

@@ -403,8 +403,7 @@ namespace Fensavex.Framework.UI.SceneManagement
 			{
 				throw new ArgumentNullException("scene");
 			}
-			int index = FindSceneIndex(scene);
-			return index;
+			return FindSceneIndex(scene);
 		}
 		
 		// Removes the input top-level scene from the scene collection		
@@ -758,8 +757,7 @@ namespace Fensavex.Framework.UI.SceneManagement
         protected object AsyncSceneLoadWorker(object context)
         {
             SceneLoadContext sceneContext = (SceneLoadContext)context;
-            UIScene scene = CreateScene(sceneContext.Path, sceneContext.InitParams);
-            return scene;
+            return CreateScene(sceneContext.Path, sceneContext.InitParams);
         }
         
         

@@ -114,8 +114,7 @@ namespace Fensavex.Framework.UI.SceneManagement
         /// </summary>
         private TextRenderType GetFontType(string stringType)
         {
-            TextRenderType fontType = (TextRenderType)EnumReadHelper.GetEnumMemberValue(stringType);
-            return fontType;
+            return (TextRenderType)EnumReadHelper.GetEnumMemberValue(stringType);
         }
 
         /// <summary>
