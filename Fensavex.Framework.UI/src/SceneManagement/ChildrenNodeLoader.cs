@@ -36,13 +36,13 @@ namespace Fensavex.Framework.UI.SceneManagement
                             // A tag with no registered loader stops loading with an exception.
                             throw new XmlTypeResolveException(child.Name);
                         }
-                        UIContainer childPartial = loader.LoadNode(parentObj, child, context) as UIContainer;
-                        if (childPartial == null)
+                        UIContainer childContainer = loader.LoadNode(parentObj, child, context) as UIContainer;
+                        if (childContainer == null)
                         {
                             // Every child must load as a UIContainer.
                             throw new InvalidChildException();
                         }
-                        parent.AddChild(childPartial);
+                        parent.AddChild(childContainer);
                     }
                 }
             }
