@@ -45,7 +45,7 @@ namespace Fensavex.Framework.UI.SceneManagement
 
             for (int i = 0; i < fontsNode.Count; i++)
             {
-                LoadFont(fontsNode[i], fonts);
+                LoadFontDescriptions(fontsNode[i], fonts);
             }
 
             return fonts;
@@ -54,7 +54,7 @@ namespace Fensavex.Framework.UI.SceneManagement
         /// <summary>
         /// Opens the the Font node and loads all the fonts and adds them to list.
         /// </summary>
-        private void LoadFont(XmlNode rootNode, List<UIFontDescription> list)
+        private void LoadFontDescriptions(XmlNode rootNode, List<UIFontDescription> list)
         {
             // Only direct children named Font are read; other children, comments and whitespace
             // nodes are skipped.
