@@ -272,9 +272,9 @@ namespace Fensavex.Framework.UI.Text
 				// calculate origin such that it provides the alignment we want
 				float positionX = _position.X +
 					(_boundingRectangleSize.X - _lines[i].Bounds.X) * 0.5f * alignmentX;
-				float originY = positionY + halfTextSize.Y;
+				float lineCenterY = positionY + halfTextSize.Y;
 
-				_lines[i].Position = new Vector2(positionX, originY);
+				_lines[i].Position = new Vector2(positionX, lineCenterY);
 				_lines[i].Origin = _font.Instance.MeasureString(_lines[i].Text) * 0.5f;
 
 				// increment vertical position of next line
