@@ -52,7 +52,7 @@ namespace Fensavex.Framework.UI.SceneManagement
         /// <summary>
         /// Shows a message box as defined by the given path
         /// </summary>
-        /// <param name="messageBoxPath">root relative path to .umi file (include extension)</param>
+        /// <param name="messageBoxPath">root relative path to .xml file (include extension)</param>
         public static void ShowMessageBox(string messageBoxPath)
         {
             if (messageBoxPath == null || String.Empty == messageBoxPath)
@@ -68,7 +68,7 @@ namespace Fensavex.Framework.UI.SceneManagement
         /// <summary>
         /// Shows a message box as defined by the given path in the SceneManager
         /// </summary>
-        /// <param name="messageBoxPath">umi file path (include extension)</param>
+        /// <param name="messageBoxPath">xml file path (include extension)</param>
         /// <param name="messageBoxDescription">Context-specific information needed by the behaviors for this message box</param>
         public static void ShowMessageBox(string messageBoxPath, MessageBoxDescription messageBoxDescription)
         {
