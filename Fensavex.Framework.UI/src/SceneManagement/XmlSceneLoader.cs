@@ -58,9 +58,6 @@ namespace Fensavex.Framework.UI.SceneManagement
         /// <returns>the root node of the loaded scene </returns>
         public UIScene LoadScene(string path)
 		{
-            // This timestamp and the one taken after patching only feed a duration that is never
-            // returned or stored.
-            DateTime dtTemp = DateTime.Now;
             string sTextBuf = _fileService.ReadAsString(path);
 
             XmlDocument xDoc = new XmlDocument();
@@ -76,9 +73,6 @@ namespace Fensavex.Framework.UI.SceneManagement
 
             // patch the navigation information
             PatchNavigationInfo(uiScene, entireContext);
-
-            DateTime dtTemp2 = DateTime.Now;
-            TimeSpan tsTemp = dtTemp2 - dtTemp;
 
             return uiScene;
 		}
@@ -132,8 +126,7 @@ namespace Fensavex.Framework.UI.SceneManagement
             int childCount = parent.GetChildCount();
             for (int i = 0; i < childCount; ++i)
             {
-                // The child list holds only UIContainers, so the cast never gives null.
-                UIContainer child = parent.GetAt(i) as UIContainer;
+                UIContainer child = parent.GetAt(i);
                 PatchControlID(child);
             }
         }

@@ -157,7 +157,7 @@ namespace Fensavex.Framework.UI.Text
 			// adjust for opacity. design note: the color attribute already has an alpha component,
 			// and it feels clunky to introduce a separate alpha and opacity control. we'll use
 			// alpha for now for simplicity and may redesign the schema for this component later.
-			_color.A = (byte)((float)_opacity * Color.White.R);
+			_color.A = (byte)(_opacity * Color.White.R);
 			_shadowColor.A = _color.A;
 
 			return FillRenderInstance(srs);
@@ -272,9 +272,9 @@ namespace Fensavex.Framework.UI.Text
 				// calculate origin such that it provides the alignment we want
 				float positionX = _position.X +
 					(_boundingRectangleSize.X - _lines[i].Bounds.X) * 0.5f * alignmentX;
-				float originY = positionY + halfTextSize.Y;
+				float lineCenterY = positionY + halfTextSize.Y;
 
-				_lines[i].Position = new Vector2(positionX, originY);
+				_lines[i].Position = new Vector2(positionX, lineCenterY);
 				_lines[i].Origin = _font.Instance.MeasureString(_lines[i].Text) * 0.5f;
 
 				// increment vertical position of next line
